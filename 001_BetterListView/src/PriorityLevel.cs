@@ -1,0 +1,6 @@
+internal enum PriorityLevel
+{
+	Code0,
+	Code1,
+	Code2
+}
