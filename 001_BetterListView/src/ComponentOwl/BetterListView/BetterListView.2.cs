@@ -380,6 +380,116 @@ namespace ComponentOwl.BetterListView {
             }
         }
 
+        /// <summary>
+        ///     Occurs after the items have been sorted
+        /// </summary>
+        [Category("Behavior")]
+        [Description("Occurs after the items have been sorted")]
+        public event BetterListViewAfterItemSortEventHandler AfterItemSort {
+            add { afterItemSortHandler += value; }
+            remove { afterItemSortHandler -= value; }
+        }
+
+        /// <summary>
+        ///     Occurs after label editing has been applied
+        /// </summary>
+        [Category("Behavior")]
+        [Description("Occurs after label editing has been applied")]
+        public event BetterListViewLabelEditEventHandler AfterLabelEdit {
+            add { afterLabelEditHandler += value; }
+            remove { afterLabelEditHandler -= value; }
+        }
+
+        /// <summary>
+        ///     Occurs after label editing has been canceled
+        /// </summary>
+        [Category("Behavior")]
+        [Description("Occurs after label editing has been canceled")]
+        public event BetterListViewLabelEditCancelEventHandler AfterLabelEditCancel {
+            add { afterLabelEditCancelHandler += value; }
+            remove { afterLabelEditCancelHandler -= value; }
+        }
+
+        /// <summary>
+        ///     Occurs after the embedded label editing control has been displayed
+        /// </summary>
+        [Category("Behavior")]
+        [Description("Occurs after the embedded label editing control has been displayed")]
+        public event BetterListViewAfterLabelEditEmbeddedControlEventHandler AfterLabelEditEmbeddedControl {
+            add { afterLabelEditEmbeddedControlHandler += value; }
+            remove { afterLabelEditEmbeddedControlHandler -= value; }
+        }
+
+        /// <summary>
+        ///     Occurs before drag selection starts
+        /// </summary>
+        [Category("Behavior")]
+        [Description("Occurs before drag selection starts")]
+        public event CancelEventHandler BeforeDragSelection {
+            add { beforeDragSelectionHandler += value; }
+            remove { beforeDragSelectionHandler -= value; }
+        }
+
+        /// <summary>
+        ///     Occurs before the items are sorted
+        /// </summary>
+        [Category("Behavior")]
+        [Description("Occurs before the items are sorted")]
+        public event BetterListViewBeforeItemSortEventHandler BeforeItemSort {
+            add { beforeItemSortHandler += value; }
+            remove { beforeItemSortHandler -= value; }
+        }
+
+        /// <summary>
+        ///     Occurs before label editing starts
+        /// </summary>
+        [Category("Behavior")]
+        [Description("Occurs before label editing starts")]
+        public event BetterListViewLabelEditCancelEventHandler BeforeLabelEdit {
+            add { beforeLabelEditHandler += value; }
+            remove { beforeLabelEditHandler -= value; }
+        }
+
+        /// <summary>
+        ///     Occurs when checked items collection changes
+        /// </summary>
+        [Category("Behavior")]
+        [Description("Occurs when checked items collection changes")]
+        public event BetterListViewCheckedItemsChangedEventHandler CheckedItemsChanged {
+            add { checkedItemsChangedHandler += value; }
+            remove { checkedItemsChangedHandler -= value; }
+        }
+
+        /// <summary>
+        ///     Occurs when focused item changes
+        /// </summary>
+        [Category("Behavior")]
+        [Description("Occurs when focused item changes")]
+        public event BetterListViewFocusedItemChangedEventHandler FocusedItemChanged {
+            add { focusedItemChangedHandler += value; }
+            remove { focusedItemChangedHandler -= value; }
+        }
+
+        /// <summary>
+        ///     Occurs when selection state of an item changes
+        /// </summary>
+        [Category("Behavior")]
+        [Description("Occurs when selection state of an item changes")]
+        public event BetterListViewItemSelectionChangedEventHandler ItemSelectionChanged {
+            add { itemSelectionChangedHandler += value; }
+            remove { itemSelectionChangedHandler -= value; }
+        }
+
+        /// <summary>
+        ///     Occurs when selected index changes
+        /// </summary>
+        [Category("Behavior")]
+        [Description("Occurs when selected index changes")]
+        public event EventHandler SelectedIndexChanged {
+            add { selectedIndexChangedHandler += value; }
+            remove { selectedIndexChangedHandler -= value; }
+        }
+
         #endregion
 
         /// <summary>

@@ -1642,10 +1642,10 @@ namespace ComponentOwl.BetterListView
             get { return base.AllowDrop; }
             set
                 {
-                if (m_AllowDrop == value)
+                if (allowDrop == value)
                     return;
 
-                m_AllowDrop = value;
+                allowDrop = value;
                 // Applies the stored value to the control after it changes. The check above skips
                 // this when the value is unchanged.
                 RefreshAllowDrop();

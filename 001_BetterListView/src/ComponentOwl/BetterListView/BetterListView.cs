@@ -556,5 +556,249 @@ namespace ComponentOwl.BetterListView
 				this.drawColumnHeaderHandler((object)this, eventArgs);
 			}
 		}
+
+		[System.ComponentModel.Category("Action")]
+		[System.ComponentModel.Description("Occurs when a column header is clicked")]
+		public event BetterListViewColumnClickEventHandler ColumnClick
+		{
+			add
+			{
+				BetterListViewColumnClickEventHandler current = this.columnClickHandler;
+				BetterListViewColumnClickEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.columnClickHandler, (BetterListViewColumnClickEventHandler)Delegate.Combine(previous, value), previous);
+				}
+				while (current != previous);
+			}
+			remove
+			{
+				BetterListViewColumnClickEventHandler current = this.columnClickHandler;
+				BetterListViewColumnClickEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.columnClickHandler, (BetterListViewColumnClickEventHandler)Delegate.Remove(previous, value), previous);
+				}
+				while (current != previous);
+			}
+		}
+		[System.ComponentModel.Category("Action")]
+		[System.ComponentModel.Description("Occurs after a column header click has been handled")]
+		public event BetterListViewColumnClickedEventHandler ColumnClicked
+		{
+			add
+			{
+				BetterListViewColumnClickedEventHandler current = this.columnClickedHandler;
+				BetterListViewColumnClickedEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.columnClickedHandler, (BetterListViewColumnClickedEventHandler)Delegate.Combine(previous, value), previous);
+				}
+				while (current != previous);
+			}
+			remove
+			{
+				BetterListViewColumnClickedEventHandler current = this.columnClickedHandler;
+				BetterListViewColumnClickedEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.columnClickedHandler, (BetterListViewColumnClickedEventHandler)Delegate.Remove(previous, value), previous);
+				}
+				while (current != previous);
+			}
+		}
+		[System.ComponentModel.Category("Action")]
+		[System.ComponentModel.Description("Occurs when a column header is about to be reordered")]
+		public event BetterListViewColumnReorderEventHandler ColumnReorder
+		{
+			add
+			{
+				BetterListViewColumnReorderEventHandler current = this.columnReorderHandler;
+				BetterListViewColumnReorderEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.columnReorderHandler, (BetterListViewColumnReorderEventHandler)Delegate.Combine(previous, value), previous);
+				}
+				while (current != previous);
+			}
+			remove
+			{
+				BetterListViewColumnReorderEventHandler current = this.columnReorderHandler;
+				BetterListViewColumnReorderEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.columnReorderHandler, (BetterListViewColumnReorderEventHandler)Delegate.Remove(previous, value), previous);
+				}
+				while (current != previous);
+			}
+		}
+		[System.ComponentModel.Category("Action")]
+		[System.ComponentModel.Description("Occurs when a column header has been reordered")]
+		public event BetterListViewColumnReorderedEventHandler ColumnReordered
+		{
+			add
+			{
+				BetterListViewColumnReorderedEventHandler current = this.columnReorderedHandler;
+				BetterListViewColumnReorderedEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.columnReorderedHandler, (BetterListViewColumnReorderedEventHandler)Delegate.Combine(previous, value), previous);
+				}
+				while (current != previous);
+			}
+			remove
+			{
+				BetterListViewColumnReorderedEventHandler current = this.columnReorderedHandler;
+				BetterListViewColumnReorderedEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.columnReorderedHandler, (BetterListViewColumnReorderedEventHandler)Delegate.Remove(previous, value), previous);
+				}
+				while (current != previous);
+			}
+		}
+		[System.ComponentModel.Category("Action")]
+		[System.ComponentModel.Description("Occurs when a group is collapsed")]
+		public event BetterListViewGroupCollapseEventHandler GroupCollapse
+		{
+			add
+			{
+				BetterListViewGroupCollapseEventHandler current = this.groupCollapseHandler;
+				BetterListViewGroupCollapseEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.groupCollapseHandler, (BetterListViewGroupCollapseEventHandler)Delegate.Combine(previous, value), previous);
+				}
+				while (current != previous);
+			}
+			remove
+			{
+				BetterListViewGroupCollapseEventHandler current = this.groupCollapseHandler;
+				BetterListViewGroupCollapseEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.groupCollapseHandler, (BetterListViewGroupCollapseEventHandler)Delegate.Remove(previous, value), previous);
+				}
+				while (current != previous);
+			}
+		}
+		[System.ComponentModel.Category("Action")]
+		[System.ComponentModel.Description("Occurs when a group is expanded")]
+		public event BetterListViewGroupExpandEventHandler GroupExpand
+		{
+			add
+			{
+				BetterListViewGroupExpandEventHandler current = this.groupExpandHandler;
+				BetterListViewGroupExpandEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.groupExpandHandler, (BetterListViewGroupExpandEventHandler)Delegate.Combine(previous, value), previous);
+				}
+				while (current != previous);
+			}
+			remove
+			{
+				BetterListViewGroupExpandEventHandler current = this.groupExpandHandler;
+				BetterListViewGroupExpandEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.groupExpandHandler, (BetterListViewGroupExpandEventHandler)Delegate.Remove(previous, value), previous);
+				}
+				while (current != previous);
+			}
+		}
+		[System.ComponentModel.Category("Mouse")]
+		[System.ComponentModel.Description("Occurs when the element under the mouse cursor changes")]
+		public event BetterListViewHitTestChangedEventHandler HitTestChanged
+		{
+			add
+			{
+				BetterListViewHitTestChangedEventHandler current = this.hitTestChangedHandler;
+				BetterListViewHitTestChangedEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.hitTestChangedHandler, (BetterListViewHitTestChangedEventHandler)Delegate.Combine(previous, value), previous);
+				}
+				while (current != previous);
+			}
+			remove
+			{
+				BetterListViewHitTestChangedEventHandler current = this.hitTestChangedHandler;
+				BetterListViewHitTestChangedEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.hitTestChangedHandler, (BetterListViewHitTestChangedEventHandler)Delegate.Remove(previous, value), previous);
+				}
+				while (current != previous);
+			}
+		}
+		[System.ComponentModel.Category("Action")]
+		[System.ComponentModel.Description("Occurs when an item is activated")]
+		public event BetterListViewItemActivateEventHandler ItemActivate
+		{
+			add
+			{
+				BetterListViewItemActivateEventHandler current = this.itemActivateHandler;
+				BetterListViewItemActivateEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.itemActivateHandler, (BetterListViewItemActivateEventHandler)Delegate.Combine(previous, value), previous);
+				}
+				while (current != previous);
+			}
+			remove
+			{
+				BetterListViewItemActivateEventHandler current = this.itemActivateHandler;
+				BetterListViewItemActivateEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.itemActivateHandler, (BetterListViewItemActivateEventHandler)Delegate.Remove(previous, value), previous);
+				}
+				while (current != previous);
+			}
+		}
+		[System.ComponentModel.Category("Action")]
+		[System.ComponentModel.Description("Occurs when an item check state is about to change")]
+		public event BetterListViewItemCheckEventHandler ItemCheck
+		{
+			add
+			{
+				BetterListViewItemCheckEventHandler current = this.itemCheckHandler;
+				BetterListViewItemCheckEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.itemCheckHandler, (BetterListViewItemCheckEventHandler)Delegate.Combine(previous, value), previous);
+				}
+				while (current != previous);
+			}
+			remove
+			{
+				BetterListViewItemCheckEventHandler current = this.itemCheckHandler;
+				BetterListViewItemCheckEventHandler previous;
+				do
+				{
+					previous = current;
+					current = Interlocked.CompareExchange(ref this.itemCheckHandler, (BetterListViewItemCheckEventHandler)Delegate.Remove(previous, value), previous);
+				}
+				while (current != previous);
+			}
+		}
 	}
 }
