@@ -886,6 +886,149 @@ namespace ComponentOwl.BetterListView
 
 		#endregion
 
+		#region Input dispatch
+
+		// Each area of the control (columns, selection, drag and drop, label editing and search)
+		// handles input in its own part; a part sets handled to stop the parts after it.
+
+		/// <summary>The modifier keys held now; every input part reads them here.</summary>
+		internal virtual Keys ModifierKeysState
+		{
+			get { return ModifierKeys; }
+		}
+
+		partial void EditMouseDown(MouseEventArgs e, ref bool handled);
+		partial void ColumnsMouseDown(MouseEventArgs e, ref bool handled);
+		partial void SelectionMouseDown(MouseEventArgs e, ref bool handled);
+		partial void DragMouseDown(MouseEventArgs e, ref bool handled);
+		partial void ColumnsMouseMove(MouseEventArgs e, ref bool handled);
+		partial void DragMouseMove(MouseEventArgs e, ref bool handled);
+		partial void SelectionMouseMove(MouseEventArgs e, ref bool handled);
+		partial void ColumnsMouseUp(MouseEventArgs e, ref bool handled);
+		partial void DragMouseUp(MouseEventArgs e, ref bool handled);
+		partial void SelectionMouseUp(MouseEventArgs e, ref bool handled);
+		partial void EditMouseUp(MouseEventArgs e, ref bool handled);
+		partial void ColumnsMouseDoubleClick(MouseEventArgs e, ref bool handled);
+		partial void SelectionMouseDoubleClick(MouseEventArgs e, ref bool handled);
+		partial void EditKeyDown(KeyEventArgs e, ref bool handled);
+		partial void SelectionKeyDown(KeyEventArgs e, ref bool handled);
+		partial void SearchKeyPress(KeyPressEventArgs e, ref bool handled);
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			if (!readOnly)
+			{
+				bool handled = false;
+				if (!Focused)
+					Focus();
+				EditMouseDown(e, ref handled);
+				if (!handled)
+					ColumnsMouseDown(e, ref handled);
+				if (!handled)
+					SelectionMouseDown(e, ref handled);
+				if (!handled)
+					DragMouseDown(e, ref handled);
+			}
+			base.OnMouseDown(e);
+		}
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			if (!readOnly)
+			{
+				bool handled = false;
+				ColumnsMouseMove(e, ref handled);
+				if (!handled)
+					DragMouseMove(e, ref handled);
+				if (!handled)
+					SelectionMouseMove(e, ref handled);
+			}
+			base.OnMouseMove(e);
+		}
+
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			if (!readOnly)
+			{
+				bool handled = false;
+				ColumnsMouseUp(e, ref handled);
+				if (!handled)
+					DragMouseUp(e, ref handled);
+				if (!handled)
+					SelectionMouseUp(e, ref handled);
+				if (!handled)
+					EditMouseUp(e, ref handled);
+			}
+			base.OnMouseUp(e);
+		}
+
+		protected override void OnMouseDoubleClick(MouseEventArgs e)
+		{
+			if (!readOnly)
+			{
+				bool handled = false;
+				ColumnsMouseDoubleClick(e, ref handled);
+				if (!handled)
+					SelectionMouseDoubleClick(e, ref handled);
+			}
+			base.OnMouseDoubleClick(e);
+		}
+
+		protected override void OnKeyDown(KeyEventArgs e)
+		{
+			if (!readOnly)
+			{
+				bool handled = false;
+				EditKeyDown(e, ref handled);
+				if (!handled)
+					SelectionKeyDown(e, ref handled);
+				e.Handled |= handled;
+			}
+			base.OnKeyDown(e);
+		}
+
+		protected override void OnKeyPress(KeyPressEventArgs e)
+		{
+			if (!readOnly)
+			{
+				bool handled = false;
+				SearchKeyPress(e, ref handled);
+				e.Handled |= handled;
+			}
+			base.OnKeyPress(e);
+		}
+
+		protected override bool IsInputKey(Keys keyData)
+		{
+			switch (keyData & Keys.KeyCode)
+			{
+				case Keys.Up:
+				case Keys.Down:
+				case Keys.Left:
+				case Keys.Right:
+				case Keys.Home:
+				case Keys.End:
+				case Keys.PageUp:
+				case Keys.PageDown:
+					return true;
+			}
+			return base.IsInputKey(keyData);
+		}
+
+		protected override void OnGotFocus(EventArgs e)
+		{
+			base.OnGotFocus(e);
+			base.Invalidate();
+		}
+
+		protected override void OnLostFocus(EventArgs e)
+		{
+			base.OnLostFocus(e);
+			base.Invalidate();
+		}
+
+		#endregion
+
 		#region Painting
 
 		protected override void OnPaint(PaintEventArgs e)
