@@ -68,6 +68,10 @@ namespace Tests.BetterListViewTests
 
 		internal void MouseUp(Point point, MouseButtons button = MouseButtons.Left) { OnMouseUp(new MouseEventArgs(button, 1, point.X, point.Y, 0)); }
 
+		internal IBetterListViewEmbeddedControl RequestEditor(BetterListViewRequestEmbeddedControlEventArgs e) { return OnRequestEmbeddedControl(e); }
+
+		internal void SetEffect(BetterListViewDragDropEffectSettingEventArgs e) { OnDragDropEffectSetting(e); }
+
 		internal override Keys ModifierKeysState
 		{
 			get { return Modifiers; }

@@ -668,14 +668,15 @@ namespace ComponentOwl.BetterListView
 			visibleItems.Clear();
 			visibleGroups.Clear();
 			int y = 0;
-			foreach (BetterListViewGroup group in DisplayGroups())
+			defaultGroup.Bounds = Rectangle.Empty;
+			foreach (BetterListViewGroup group in groups)
+				group.Bounds = Rectangle.Empty;
+			IEnumerable<BetterListViewGroup> shownGroups = !showGroups ? new[] { defaultGroup } : (showEmptyGroups ? DisplayGroups() : GetDistinctGroups(itemsInDisplayOrder));
+			foreach (BetterListViewGroup group in shownGroups)
 			{
-				List<BetterListViewItem> groupItems = showGroups ? itemsInDisplayOrder.FindAll(item => ReferenceEquals(FindGroupForItem(item, false), group)) : new List<BetterListViewItem>(itemsInDisplayOrder);
-				if (groupItems.Count == 0 && (!showEmptyGroups || ReferenceEquals(group, defaultGroup) || !showGroups))
-				{
-					group.Bounds = Rectangle.Empty;
+				List<BetterListViewItem> groupItems = itemsInDisplayOrder.FindAll(item => ReferenceEquals(FindGroupForItem(item, false), group));
+				if (groupItems.Count == 0 && ReferenceEquals(group, defaultGroup))
 					continue;
-				}
 				bool headerShown = IsGroupHeaderVisible(group);
 				group.Bounds = headerShown ? new Rectangle(0, y, Math.Max(rowWidth, viewWidth), groupHeaderHeight) : Rectangle.Empty;
 				if (headerShown)
@@ -708,11 +709,8 @@ namespace ComponentOwl.BetterListView
 		private IEnumerable<BetterListViewGroup> DisplayGroups()
 		{
 			yield return defaultGroup;
-			if (showGroups)
-			{
-				foreach (BetterListViewGroup group in groups)
-					yield return group;
-			}
+			foreach (BetterListViewGroup group in groups)
+				yield return group;
 		}
 
 		/// <summary>Shows the scroll bars the content needs, per their display modes.</summary>
