@@ -338,15 +338,15 @@ namespace ComponentOwl.BetterListView
 			}
 		}
 
-		/// <summary>Sorts the items in display order by the sorted column; physically too unless SortVirtual.</summary>
-		internal void PerformSort(bool columnClicked, bool raiseEvents)
+		/// <summary>Sorts the items in display order by the sorted column; physically too unless SortVirtual. False when BeforeItemSort cancels it.</summary>
+		internal bool PerformSort(bool columnClicked, bool raiseEvents)
 		{
 			if (raiseEvents)
 			{
 				BetterListViewBeforeItemSortEventArgs before = new BetterListViewBeforeItemSortEventArgs(sortedColumn, columnClicked);
 				OnBeforeItemSort(before);
 				if (before.Cancel)
-					return;
+					return false;
 			}
 			itemsInDisplayOrder.Clear();
 			itemsInDisplayOrder.AddRange(items);
@@ -370,6 +370,7 @@ namespace ComponentOwl.BetterListView
 			RefreshView();
 			if (raiseEvents)
 				OnAfterItemSort(new BetterListViewAfterItemSortEventArgs(sortedColumn, columnClicked));
+			return true;
 		}
 
 		private static string CellText(BetterListViewItem item, int columnIndex)
