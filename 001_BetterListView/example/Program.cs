@@ -13,7 +13,7 @@ namespace BetterListViewExample
 		{
 			Application.EnableVisualStyles();
 			Form form = new Form { Text = "BetterListView example", ClientSize = new Size(480, 300) };
-			BetterListView listView = new BetterListView { Dock = DockStyle.Fill, CheckBoxes = BetterListViewCheckBoxes.TwoState, ShowGroups = true, LabelEdit = true };
+			BetterListView listView = new BetterListView { Dock = DockStyle.Fill, CheckBoxes = BetterListViewCheckBoxes.TwoState, ShowGroups = true, LabelEdit = true, ColumnReorderMode = BetterListViewColumnReorderMode.Enabled };
 			listView.BeginUpdate();
 			listView.Columns.Add("Name", 160);
 			listView.Columns.Add("Kind", 120);
