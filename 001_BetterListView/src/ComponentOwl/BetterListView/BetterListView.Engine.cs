@@ -1183,6 +1183,11 @@ namespace ComponentOwl.BetterListView
 				bool active = Focused || ContainsFocus;
 				graphics.FillRectangle(active ? SystemBrushes.Highlight : SystemBrushes.ControlLight, selection);
 			}
+			if (ReferenceEquals(item, dropHighlightItem))
+			{
+				using (SolidBrush brush = new SolidBrush(Color.FromArgb(96, m_ColorInsertionMark)))
+					graphics.FillRectangle(brush, eventArgs.Bounds);
+			}
 			if (details && m_GridLines != BetterListViewGridLines.None)
 			{
 				using (Pen pen = new Pen(m_ColorGridLines))
