@@ -5,7 +5,7 @@ using ComponentOwl.BetterListView;
 
 namespace BetterListViewExample
 {
-	/// <summary>The short example: a form with a BetterListView of three columns, two groups and items with check boxes.</summary>
+	/// <summary>The short example: a form with a BetterListView of three columns, two groups and items with check boxes, and a list to drop its items on.</summary>
 	internal static class Program
 	{
 		[STAThread]
@@ -13,7 +13,7 @@ namespace BetterListViewExample
 		{
 			Application.EnableVisualStyles();
 			Form form = new Form { Text = "BetterListView example", ClientSize = new Size(480, 300) };
-			BetterListView listView = new BetterListView { Dock = DockStyle.Fill, CheckBoxes = BetterListViewCheckBoxes.TwoState, ShowGroups = true, LabelEdit = true };
+			BetterListView listView = new BetterListView { Dock = DockStyle.Fill, CheckBoxes = BetterListViewCheckBoxes.TwoState, ShowGroups = true, LabelEdit = true, AllowDrag = true, AllowDrop = true };
 			listView.BeginUpdate();
 			listView.Columns.Add("Name", 160);
 			listView.Columns.Add("Kind", 120);
@@ -33,7 +33,11 @@ namespace BetterListViewExample
 			view.Items.AddRange(new object[] { BetterListViewView.Details, BetterListViewView.Tile });
 			view.SelectedItem = listView.View;
 			view.SelectedIndexChanged += (sender, e) => listView.View = (BetterListViewView)view.SelectedItem;
+			BetterListView dropList = new BetterListView { Dock = DockStyle.Right, Width = 140, AllowDrop = true };
+			dropList.DragDropEffectSetting += (sender, e) => e.Effect = e.Data.GetDataPresent(typeof(BetterListViewItem[])) ? e.AllowedEffect & DragDropEffects.Move : DragDropEffects.None;
+			dropList.ItemDrop += (sender, e) => { foreach (BetterListViewItem item in (BetterListViewItem[])e.Data.GetData(typeof(BetterListViewItem[]))) dropList.Items.Add(item.Text); };
 			form.Controls.Add(listView);
+			form.Controls.Add(dropList);
 			form.Controls.Add(view);
 			Application.Run(form);
 		}
