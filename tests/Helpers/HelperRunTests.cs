@@ -21,6 +21,8 @@ namespace Tests.Helpers
         private const string Uninstall = "REALShufflePlayerUninstallHelper.exe";
         private const string Dll = "REALShufflePlayerShellExtension.dll";
         private const string Clsid = "{1a3dc3e0-e381-46f5-93cc-26f908ca07fc}";
+        private const string Handler = @"*\shellex\ContextMenuHandlers\REAL Shuffle Player";
+        private const string Approved = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Shell Extensions\Approved";
 
         private readonly string dir = Path.Combine(Path.GetTempPath(), "helpers-" + Guid.NewGuid().ToString("N"));
         private bool warned;
@@ -46,8 +48,8 @@ namespace Tests.Helpers
             string inproc = Values("ClassesRoot", @"CLSID\" + Clsid + @"\InprocServer32");
             Assert.Contains("REALShufflePlayerShellExtension.ShellExtensionServer", inproc);
             Assert.Contains("file://" + Path.Combine(dir, Dll), inproc);
-            Assert.Contains(Clsid, Values("ClassesRoot", @"*\shellex\ContextMenuHandlers\REAL Shuffle Player"));
-            Assert.Contains(Clsid, Values("LocalMachine", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Shell Extensions\Approved"));
+            Assert.Contains(Clsid, Values("ClassesRoot", Handler));
+            Assert.Contains(Clsid, Values("LocalMachine", Approved));
             Assert.StartsWith("/parse/classes/installClass YOUR_PARSE_APPLICATION_ID {", posted);
             Assert.Equal("1.2.3", Field(posted, "Version"));
             Assert.Equal(Environment.OSVersion.ToString(), Field(posted, "OS"));
@@ -83,8 +85,8 @@ namespace Tests.Helpers
 
             Assert.False(warned);
             Assert.Null(Values("ClassesRoot", @"CLSID\" + Clsid));
-            Assert.Null(Values("ClassesRoot", @"*\shellex\ContextMenuHandlers\REAL Shuffle Player"));
-            Assert.DoesNotContain(Clsid, Values("LocalMachine", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Shell Extensions\Approved") ?? "");
+            Assert.Null(Values("ClassesRoot", Handler));
+            Assert.DoesNotContain(Clsid, Values("LocalMachine", Approved) ?? "");
             Assert.False(File.Exists(pathInfo));
             Assert.False(File.Exists(Path.Combine(dir, Dll)));
             Assert.StartsWith("/parse/classes/uninstallClass YOUR_PARSE_APPLICATION_ID {", posted);
@@ -124,30 +126,36 @@ namespace Tests.Helpers
                 return context.Request.Url.AbsolutePath + " " + context.Request.Headers["X-Parse-Application-Id"] + " " + body;
             });
 
-            var start = new ProcessStartInfo("mono", exe + " " + string.Join(" ", args)) { UseShellExecute = false, WorkingDirectory = dir };
-            start.EnvironmentVariables["MONO_IOMAP"] = "all";
-            start.EnvironmentVariables["HOME"] = Path.Combine(dir, "home");
-            start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(dir, "home", ".config");
-            start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(dir, "registry");
-            start.EnvironmentVariables["PARSE_SERVER_URL"] = "http://127.0.0.1:" + port + "/parse";
-            using (Process process = Process.Start(start))
+            try
             {
-                for (int i = 0; !process.WaitForExit(250); i++)
+                var start = new ProcessStartInfo("mono", exe + " " + string.Join(" ", args)) { UseShellExecute = false, WorkingDirectory = dir };
+                start.EnvironmentVariables["MONO_IOMAP"] = "all";
+                start.EnvironmentVariables["HOME"] = Path.Combine(dir, "home");
+                start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(dir, "home", ".config");
+                start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(dir, "registry");
+                start.EnvironmentVariables["PARSE_SERVER_URL"] = "http://127.0.0.1:" + port + "/parse";
+                using (Process process = Process.Start(start))
                 {
-                    if (i == 240)
-                        process.Kill();
-                    string box = Xdotool("search --name ^Warning$").Trim();
-                    if (box.Length > 0)
+                    for (int i = 0; !process.WaitForExit(250); i++)
                     {
-                        warned = true;
-                        Xdotool("key --window " + box.Split('\n')[0] + " Return");
+                        if (i == 240)
+                            process.Kill();
+                        string box = Xdotool("search --name ^Warning$").Trim();
+                        if (box.Length > 0)
+                        {
+                            warned = true;
+                            Xdotool("key --window " + box.Split('\n')[0] + " Return");
+                        }
                     }
+                    Assert.Equal(0, process.ExitCode);
                 }
-                Assert.Equal(0, process.ExitCode);
+                Assert.True(posted.Wait(5000), exe + " posted no report");
+                return posted.Result;
             }
-            Assert.True(posted.Wait(5000), exe + " posted no report");
-            listener.Close();
-            return posted.Result;
+            finally
+            {
+                listener.Close();
+            }
         }
 
         private static string Xdotool(string args)
