@@ -53,6 +53,51 @@ namespace Tests.BetterListViewTests
 		}
 
 		[Fact]
+		public void ViewChangeRaisesViewChangedAndTheImageListServesEveryView()
+		{
+			using (TestListView listView = new TestListView())
+			using (ImageList images = new ImageList { ImageSize = new Size(32, 32) })
+			{
+				BetterListViewViewChangedEventArgs changed = null;
+				listView.ViewChanged += (sender, e) => changed = e;
+				listView.ImageList = images;
+				int detailsHeight = listView.Items[0].Bounds.Height;
+				listView.View = BetterListViewView.Tile;
+				Assert.Equal(BetterListViewView.Details, changed.OldView);
+				Assert.Equal(BetterListViewView.Tile, changed.NewView);
+				Assert.Same(images, listView.ImageList);
+				Assert.True(detailsHeight >= 32);
+				listView.SetImageListItems(BetterListViewView.Tile, null);
+				Assert.Null(listView.ImageList);
+			}
+		}
+
+		[Fact]
+		public void DragEffectsEditorEditsTheFlagsInItsDropDown()
+		{
+			DragEffectsEditor editor = new DragEffectsEditor();
+			object edited = editor.EditValue(null, new DropDownService(), DragDropEffects.Move | DragDropEffects.Scroll);
+			Assert.Equal(DragDropEffects.Copy | DragDropEffects.Scroll, edited);
+		}
+
+		/// <summary>Stands for the designer: in the drop-down it checks Copy and unchecks Move.</summary>
+		private sealed class DropDownService : System.Windows.Forms.Design.IWindowsFormsEditorService, System.IServiceProvider
+		{
+			public object GetService(System.Type serviceType) { return this; }
+
+			public void DropDownControl(Control control)
+			{
+				CheckedListBox list = (CheckedListBox)control;
+				list.SetItemChecked(list.Items.IndexOf(DragDropEffects.Copy), true);
+				list.SetItemChecked(list.Items.IndexOf(DragDropEffects.Move), false);
+			}
+
+			public void CloseDropDown() { }
+
+			public DialogResult ShowDialog(Form dialog) { return DialogResult.None; }
+		}
+
+		[Fact]
 		public void ScrollBarsShowWhenTheContentIsLargerThanTheControl()
 		{
 			using (TestListView listView = new TestListView())

@@ -303,19 +303,29 @@ namespace ComponentOwl.BetterListView
 			if (editorService == null || value == null)
 				return value;
 			Type enumType = value.GetType();
-			long current = Convert.ToInt64(value);
+			long current = Bits(value);
+			long listed = 0;
 			CheckedListBox list = new CheckedListBox { CheckOnClick = true, BorderStyle = BorderStyle.None };
 			foreach (object flag in Enum.GetValues(enumType))
 			{
-				long bits = Convert.ToInt64(flag);
+				long bits = Bits(flag);
 				if (bits != 0 && (bits & (bits - 1)) == 0)
+				{
 					list.Items.Add(flag, (current & bits) == bits);
+					listed |= bits;
+				}
 			}
 			editorService.DropDownControl(list);
-			long result = 0;
+			long result = current & ~listed;
 			foreach (object flag in list.CheckedItems)
-				result |= Convert.ToInt64(flag);
+				result |= Bits(flag);
 			return Enum.ToObject(enumType, result);
+		}
+
+		/// <summary>The bits of a flag value, the top bit of a 32-bit enum taken as a bit like the others.</summary>
+		private static long Bits(object flag)
+		{
+			return Convert.ToInt64(flag) & 0xFFFFFFFFL;
 		}
 	}
 }
