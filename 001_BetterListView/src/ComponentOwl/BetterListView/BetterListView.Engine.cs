@@ -545,12 +545,6 @@ namespace ComponentOwl.BetterListView
 			}
 		}
 
-		/// <summary>Whether a label edit is open; with endEdit it is ended first, as LabelEditDefaultAccept says.</summary>
-		internal bool IsEditRunning(bool endEdit)
-		{
-			return false;
-		}
-
 		#endregion
 
 		#region Views and layout
@@ -756,6 +750,7 @@ namespace ComponentOwl.BetterListView
 
 		private void OnScrollBarValueChanged(object sender, EventArgs e)
 		{
+			IsEditRunning(true);
 			base.Invalidate();
 		}
 
