@@ -1,6 +1,10 @@
 using System.Drawing;
 using System.Windows.Forms;
 using ComponentOwl.BetterListView;
+using Xunit;
+
+// Mono's WinForms crashes when test classes show forms on parallel threads.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests.BetterListViewTests
 {

@@ -103,21 +103,25 @@ namespace ComponentOwl.BetterListView
 			}
 		}
 
+		/// <summary>Enter in the editor accepts the edit.</summary>
 		private void OnEditorAccept(object sender, EventArgs e)
 		{
 			EndEdit(true);
 		}
 
+		/// <summary>Escape in the editor cancels the edit.</summary>
 		private void OnEditorCancel(object sender, EventArgs e)
 		{
 			EndEdit(false);
 		}
 
+		/// <summary>Focus leaving the editor ends the edit as LabelEditDefaultAccept says.</summary>
 		private void OnEditorLostFocus(object sender, EventArgs e)
 		{
 			EndEdit(labelEditDefaultAction);
 		}
 
+		/// <summary>Ends an open edit and remembers whether the pressed item was focused and selected already.</summary>
 		partial void EditMouseDown(MouseEventArgs e, ref bool handled)
 		{
 			IsEditRunning(true);
@@ -125,6 +129,7 @@ namespace ComponentOwl.BetterListView
 			editClickItem = item != null && ReferenceEquals(focusedItemInfo.Item, item) && selectedItems.Contains(item) ? item : null;
 		}
 
+		/// <summary>With SingleClick activation, a click on the label of the item remembered at mouse down starts editing it.</summary>
 		partial void EditMouseUp(MouseEventArgs e, ref bool handled)
 		{
 			BetterListViewItem item = editClickItem;
@@ -139,6 +144,7 @@ namespace ComponentOwl.BetterListView
 			}
 		}
 
+		/// <summary>With Keyboard activation, F2 starts editing the focused item or sub-item.</summary>
 		partial void EditKeyDown(KeyEventArgs e, ref bool handled)
 		{
 			BetterListViewItem item = FocusedItem;
@@ -148,6 +154,7 @@ namespace ComponentOwl.BetterListView
 			handled = IsEditRunning(false);
 		}
 
+		/// <summary>Adds a typed character to the search string, focuses and selects the first matching item from the focused one on, raises ItemSearch.</summary>
 		partial void SearchKeyPress(KeyPressEventArgs e, ref bool handled)
 		{
 			if (searchSettings.Mode == BetterListViewSearchMode.Disabled || char.IsControl(e.KeyChar) || (e.KeyChar == ' ' && searchString.Length == 0))
@@ -192,6 +199,7 @@ namespace ComponentOwl.BetterListView
 			return searchSettings.Mode == BetterListViewSearchMode.Prefix && index != 0 ? -1 : index;
 		}
 
+		/// <summary>Clears the search string and its highlight after SearchTimeoutDelay.</summary>
 		private void OnSearchTimeout(object sender, EventArgs e)
 		{
 			searchTimer.Stop();
@@ -201,6 +209,7 @@ namespace ComponentOwl.BetterListView
 			RefreshView();
 		}
 
+		/// <summary>Paints the matched part of the found item's text in the search highlight colors.</summary>
 		partial void PaintSearchHighlight(Graphics graphics, BetterListViewItem item, int columnIndex, Rectangle textBounds)
 		{
 			int start;
@@ -216,12 +225,12 @@ namespace ComponentOwl.BetterListView
 			string match = item.Text.Substring(start, Math.Min(searchString.Length, item.Text.Length - start));
 			Rectangle bounds = new Rectangle(left + (start > 0 ? TextRenderer.MeasureText(graphics, item.Text.Substring(0, start), font, size, flags).Width : 0),
 				textBounds.Y + (textBounds.Height - font.Height) / 2, TextRenderer.MeasureText(graphics, match, font, size, flags).Width, font.Height);
-			bounds.Intersect(textBounds);
+			Rectangle box = Rectangle.Intersect(Rectangle.Inflate(bounds, 1, 0), textBounds);
 			using (SolidBrush brush = new SolidBrush(m_ColorSearchHighlight))
-				graphics.FillRectangle(brush, bounds);
+				graphics.FillRectangle(brush, box);
 			using (Pen pen = new Pen(m_ColorSearchHighlightBorder))
-				graphics.DrawRectangle(pen, bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1);
-			TextRenderer.DrawText(graphics, match, font, bounds, m_ColorSearchHighlightText, flags | TextFormatFlags.VerticalCenter);
+				graphics.DrawRectangle(pen, box.X, box.Y, box.Width - 1, box.Height - 1);
+			TextRenderer.DrawText(graphics, match, font, Rectangle.Intersect(bounds, textBounds), m_ColorSearchHighlightText, flags | TextFormatFlags.VerticalCenter);
 		}
 	}
 }
