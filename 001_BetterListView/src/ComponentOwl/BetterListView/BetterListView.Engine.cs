@@ -546,12 +546,6 @@ namespace ComponentOwl.BetterListView
 			}
 		}
 
-		/// <summary>Whether a label edit is open; with endEdit it is ended first, as LabelEditDefaultAccept says.</summary>
-		internal bool IsEditRunning(bool endEdit)
-		{
-			return false;
-		}
-
 		#endregion
 
 		#region Views and layout
@@ -755,6 +749,7 @@ namespace ComponentOwl.BetterListView
 
 		private void OnScrollBarValueChanged(object sender, EventArgs e)
 		{
+			IsEditRunning(true);
 			base.Invalidate();
 		}
 
