@@ -1,0 +1,234 @@
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using ComponentOwl.BetterListView;
+using Xunit;
+
+namespace Tests.BetterListViewTests
+{
+	public class SelectionTests
+	{
+		/// <summary>Opens the hover and wheel input methods to the tests.</summary>
+		private class PointerListView : TestListView
+		{
+			internal void Hover() { OnMouseHover(System.EventArgs.Empty); }
+
+			internal void Wheel(int delta) { OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 50, 50, delta)); }
+		}
+
+		private static string[] Selected(TestListView listView)
+		{
+			return listView.SelectedItems.Select(item => item.Text).ToArray();
+		}
+
+		[Fact]
+		public void ClicksAndKeysSelectAndFocusRaisingEachEventOncePerChange()
+		{
+			using (TestListView listView = new TestListView())
+			{
+				int items = 0, item = 0, index = 0, focus = 0;
+				listView.SelectedItemsChanged += (sender, e) => items++;
+				listView.ItemSelectionChanged += (sender, e) => item++;
+				listView.SelectedIndexChanged += (sender, e) => index++;
+				listView.FocusedItemChanged += (sender, e) => focus++;
+				listView.Click(listView.CellCenter(listView.Items[0]));
+				Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { items, item, index, focus });
+				listView.Press(Keys.Down);
+				Assert.Equal(new[] { "bolero.mp3" }, Selected(listView));
+				Assert.Equal(new[] { 2, 3, 2, 2 }, new[] { items, item, index, focus });
+				listView.Click(listView.CellCenter(listView.Items[3]), Keys.Control);
+				Assert.Equal(new[] { "bolero.mp3", "carmen.mp3" }, Selected(listView));
+				listView.Press(Keys.End);
+				Assert.Same(listView.Items[5], listView.FocusedItem);
+			}
+		}
+
+		[Fact]
+		public void DragOnEmptySpaceSelectsTheItemsInTheRectangle()
+		{
+			using (TestListView listView = new TestListView())
+			{
+				int before = 0, drawn = 0;
+				listView.BeforeDragSelection += (sender, e) => before++;
+				listView.DrawDragSelection += (sender, e) => drawn++;
+				listView.MouseDown(new Point(380, listView.CellCenter(listView.Items[1]).Y));
+				listView.MouseMove(listView.CellCenter(listView.Items[3]));
+				listView.Refresh();
+				listView.MouseUp(listView.CellCenter(listView.Items[3]));
+				Assert.Equal(new[] { "bolero.mp3", "autumn.png", "carmen.mp3" }, Selected(listView));
+				Assert.Equal(1, before);
+				Assert.True(drawn > 0);
+			}
+		}
+
+		[Fact]
+		public void ShiftSelectsTheRangeFromTheAnchor()
+		{
+			using (TestListView listView = new TestListView())
+			{
+				listView.Click(listView.CellCenter(listView.Items[1]));
+				listView.Click(listView.CellCenter(listView.Items[4]), Keys.Shift);
+				Assert.Equal(4, listView.SelectedItems.Count);
+				listView.Press(Keys.Shift | Keys.Up);
+				Assert.Equal(new[] { "bolero.mp3", "autumn.png", "carmen.mp3" }, Selected(listView));
+			}
+		}
+
+		[Fact]
+		public void CircularSelectionWrapsAround()
+		{
+			using (TestListView listView = new TestListView())
+			{
+				listView.Click(listView.CellCenter(listView.Items[5]));
+				listView.Press(Keys.Down);
+				Assert.Same(listView.Items[5], listView.FocusedItem);
+				listView.CircularSelection = true;
+				listView.Press(Keys.Down);
+				Assert.Equal(new[] { "beach.jpg" }, Selected(listView));
+			}
+		}
+
+		[Fact]
+		public void WithoutMultiSelectOneItemStaysSelected()
+		{
+			using (TestListView listView = new TestListView())
+			{
+				listView.MultiSelect = false;
+				listView.Click(listView.CellCenter(listView.Items[1]));
+				listView.Click(listView.CellCenter(listView.Items[3]), Keys.Shift);
+				listView.Click(listView.CellCenter(listView.Items[4]), Keys.Control);
+				Assert.Equal(new[] { "berlin.jpg" }, Selected(listView));
+			}
+		}
+
+		[Fact]
+		public void ClickOnCheckBoxAndSpaceToggleTheCheckState()
+		{
+			using (TestListView listView = new TestListView())
+			{
+				listView.CheckBoxes = BetterListViewCheckBoxes.TwoState;
+				int check = 0, checkedCount = 0, changed = 0;
+				listView.ItemCheck += (sender, e) => check++;
+				listView.ItemChecked += (sender, e) => checkedCount++;
+				listView.CheckedItemsChanged += (sender, e) => changed++;
+				BetterListViewItem item = listView.Items[2];
+				listView.Click(listView.ToClient(listView.GetCheckBoxBounds(item)).Location + new Size(6, 6));
+				Assert.True(item.Checked);
+				Assert.Equal(new[] { 1, 1, 1 }, new[] { check, checkedCount, changed });
+				listView.FocusedItem = item;
+				listView.Press(Keys.Space);
+				Assert.False(item.Checked);
+			}
+		}
+
+		[Fact]
+		public void GroupItemCheckChecksTheSelectedItems()
+		{
+			using (TestListView listView = new TestListView())
+			{
+				listView.CheckBoxes = BetterListViewCheckBoxes.TwoState;
+				listView.Click(listView.CellCenter(listView.Items[0]));
+				listView.Press(Keys.Shift | Keys.Down);
+				listView.Press(Keys.Space);
+				Assert.Equal(2, listView.CheckedItems.Count);
+				listView.GroupItemCheck = false;
+				listView.Press(Keys.Space);
+				Assert.Equal(new[] { "beach.jpg" }, listView.CheckedItems.Select(item => item.Text));
+			}
+		}
+
+		[Fact]
+		public void ThreeStateCyclesCheckedIndeterminateUnchecked()
+		{
+			using (TestListView listView = new TestListView())
+			{
+				listView.CheckBoxes = BetterListViewCheckBoxes.ThreeState;
+				listView.FocusedItem = listView.Items[0];
+				foreach (CheckState state in new[] { CheckState.Checked, CheckState.Indeterminate, CheckState.Unchecked })
+				{
+					listView.Press(Keys.Space);
+					Assert.Equal(state, listView.Items[0].CheckState);
+				}
+			}
+		}
+
+		[Fact]
+		public void ExpandButtonAndKeysCollapseAndExpandAGroup()
+		{
+			using (TestListView listView = new TestListView(groups: true))
+			{
+				BetterListViewGroup music = listView.Groups[0];
+				int collapse = 0, expand = 0;
+				listView.GroupCollapse += (sender, e) => collapse++;
+				listView.GroupExpand += (sender, e) => expand++;
+				Rectangle button = listView.ToClient(listView.GetExpandButtonBounds(music));
+				listView.Click(button.Location + new Size(5, 5));
+				Assert.False(music.IsExpanded);
+				Assert.DoesNotContain(listView.Items[1], listView.visibleItems);
+				listView.Click(button.Location + new Size(40, 5));
+				listView.Press(Keys.Right);
+				Assert.True(music.IsExpanded);
+				Assert.Equal(new[] { 1, 1 }, new[] { collapse, expand });
+			}
+		}
+
+		[Fact]
+		public void DoubleClickEnterHoverAndPointerMovesRaiseTheirEvents()
+		{
+			using (PointerListView listView = new PointerListView())
+			{
+				int activate = 0, hitTest = 0;
+				BetterListViewItem hovered = null;
+				listView.ItemActivate += (sender, e) => activate++;
+				listView.HitTestChanged += (sender, e) => hitTest++;
+				listView.ItemMouseHover += (sender, e) => hovered = e.Item;
+				listView.Click(listView.CellCenter(listView.Items[2]), clicks: 2);
+				listView.Press(Keys.Enter);
+				Assert.Equal(2, activate);
+				listView.MouseMove(listView.CellCenter(listView.Items[3]), MouseButtons.None);
+				listView.MouseMove(listView.CellCenter(listView.Items[3]) + new Size(5, 0), MouseButtons.None);
+				listView.MouseMove(listView.CellCenter(listView.Items[3], 1), MouseButtons.None);
+				Assert.Equal(2, hitTest);
+				listView.Hover();
+				Assert.Same(listView.Items[3], hovered);
+			}
+		}
+
+		[Fact]
+		public void WheelScrollsToolTipsShowAndRightClickOpensTheContextMenu()
+		{
+			using (PointerListView listView = new PointerListView())
+			{
+				listView.Form.ClientSize = new Size(400, 80);
+				listView.Wheel(-120);
+				Assert.Equal(2 * listView.Items[1].Bounds.Y, listView.ScrollOffset.Y);
+				listView.ShowToolTips = true;
+				listView.ToolTipOptions = BetterListViewToolTipOptions.Always;
+				listView.MouseMove(listView.CellCenter(listView.Items[3]), MouseButtons.None);
+				Assert.Equal("carmen.mp3", listView.toolTip.GetToolTip(listView));
+				int opening = 0;
+				listView.ContextMenuStrip = new ContextMenuStrip();
+				listView.ContextMenuStrip.Items.Add("Open");
+				listView.ContextMenuStrip.Opening += (sender, e) => opening++;
+				listView.Click(listView.CellCenter(listView.Items[3]), button: MouseButtons.Right);
+				listView.ContextMenuStrip.Close();
+				Assert.Equal(1, opening);
+			}
+		}
+
+		[Fact]
+		public void ReadOnlyIgnoresMouseAndKeyboard()
+		{
+			using (TestListView listView = new TestListView())
+			{
+				listView.ReadOnly = true;
+				listView.CheckBoxes = BetterListViewCheckBoxes.TwoState;
+				listView.Click(listView.CellCenter(listView.Items[1]));
+				listView.Press(Keys.Down);
+				listView.Click(listView.ToClient(listView.GetCheckBoxBounds(listView.Items[1])).Location + new Size(6, 6));
+				Assert.Empty(listView.SelectedItems);
+				Assert.Empty(listView.CheckedItems);
+			}
+		}
+	}
+}
