@@ -2,6 +2,9 @@ using System.Drawing;
 using System.Windows.Forms;
 using ComponentOwl.BetterListView;
 
+// Mono's Windows Forms crashes with forms on parallel threads: the test classes run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests.BetterListViewTests
 {
 	/// <summary>The control in a shown form, with its protected input methods opened to the tests.</summary>
