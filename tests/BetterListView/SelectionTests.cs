@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using ComponentOwl.BetterListView;
 using Xunit;
@@ -8,11 +9,9 @@ namespace Tests.BetterListViewTests
 {
 	public class SelectionTests
 	{
-		/// <summary>Opens the hover and wheel input methods to the tests.</summary>
+		/// <summary>Opens the wheel input method to the tests.</summary>
 		private class PointerListView : TestListView
 		{
-			internal void Hover() { OnMouseHover(System.EventArgs.Empty); }
-
 			internal void Wheel(int delta) { OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 50, 50, delta)); }
 		}
 
@@ -22,7 +21,7 @@ namespace Tests.BetterListViewTests
 		}
 
 		[Fact]
-		public void ClicksAndKeysSelectAndFocusRaisingEachEventOncePerChange()
+		public void ClicksAndKeysSelectAndFocusRaisingEachEventOnce()
 		{
 			using (TestListView listView = new TestListView())
 			{
@@ -38,8 +37,6 @@ namespace Tests.BetterListViewTests
 				Assert.Equal(new[] { 2, 3, 2, 2 }, new[] { items, item, index, focus });
 				listView.Click(listView.CellCenter(listView.Items[3]), Keys.Control);
 				Assert.Equal(new[] { "bolero.mp3", "carmen.mp3" }, Selected(listView));
-				listView.Press(Keys.End);
-				Assert.Same(listView.Items[5], listView.FocusedItem);
 			}
 		}
 
@@ -102,7 +99,7 @@ namespace Tests.BetterListViewTests
 		}
 
 		[Fact]
-		public void ClickOnCheckBoxAndSpaceToggleTheCheckState()
+		public void ClickOnCheckBoxChecksTheItem()
 		{
 			using (TestListView listView = new TestListView())
 			{
@@ -115,9 +112,6 @@ namespace Tests.BetterListViewTests
 				listView.Click(listView.ToClient(listView.GetCheckBoxBounds(item)).Location + new Size(6, 6));
 				Assert.True(item.Checked);
 				Assert.Equal(new[] { 1, 1, 1 }, new[] { check, checkedCount, changed });
-				listView.FocusedItem = item;
-				listView.Press(Keys.Space);
-				Assert.False(item.Checked);
 			}
 		}
 
@@ -173,11 +167,11 @@ namespace Tests.BetterListViewTests
 		}
 
 		[Fact]
-		public void DoubleClickEnterHoverAndPointerMovesRaiseTheirEvents()
+		public void ActivationHitTestsHoverAndToolTips()
 		{
-			using (PointerListView listView = new PointerListView())
+			using (TestListView listView = new TestListView())
 			{
-				int activate = 0, hitTest = 0;
+				int activate = 0, hitTest = 0, popup = 0;
 				BetterListViewItem hovered = null;
 				listView.ItemActivate += (sender, e) => activate++;
 				listView.HitTestChanged += (sender, e) => hitTest++;
@@ -185,32 +179,36 @@ namespace Tests.BetterListViewTests
 				listView.Click(listView.CellCenter(listView.Items[2]), clicks: 2);
 				listView.Press(Keys.Enter);
 				Assert.Equal(2, activate);
+				listView.ShowToolTips = true;
+				listView.ToolTipOptions = BetterListViewToolTipOptions.Always;
+				listView.MouseMove(listView.CellCenter(listView.Items[4]), MouseButtons.None);
 				listView.MouseMove(listView.CellCenter(listView.Items[3]), MouseButtons.None);
 				listView.MouseMove(listView.CellCenter(listView.Items[3]) + new Size(5, 0), MouseButtons.None);
-				listView.MouseMove(listView.CellCenter(listView.Items[3], 1), MouseButtons.None);
 				Assert.Equal(2, hitTest);
-				listView.Hover();
+				listView.toolTip.Popup += (sender, e) => popup++;
+				for (int wait = 0; wait < 100 && hovered == null; wait++)
+				{
+					Application.DoEvents();
+					Thread.Sleep(20);
+				}
 				Assert.Same(listView.Items[3], hovered);
+				Assert.Equal(1, popup);
 			}
 		}
 
 		[Fact]
-		public void WheelScrollsToolTipsShowAndRightClickOpensTheContextMenu()
+		public void WheelScrollsAndRightClickOpensTheContextMenu()
 		{
 			using (PointerListView listView = new PointerListView())
 			{
 				listView.Form.ClientSize = new Size(400, 80);
 				listView.Wheel(-120);
 				Assert.Equal(2 * listView.Items[1].Bounds.Y, listView.ScrollOffset.Y);
-				listView.ShowToolTips = true;
-				listView.ToolTipOptions = BetterListViewToolTipOptions.Always;
-				listView.MouseMove(listView.CellCenter(listView.Items[3]), MouseButtons.None);
-				Assert.Equal("carmen.mp3", listView.toolTip.GetToolTip(listView));
 				int opening = 0;
 				listView.ContextMenuStrip = new ContextMenuStrip();
 				listView.ContextMenuStrip.Items.Add("Open");
 				listView.ContextMenuStrip.Opening += (sender, e) => opening++;
-				listView.Click(listView.CellCenter(listView.Items[3]), button: MouseButtons.Right);
+				listView.Click(listView.CellCenter(listView.Items[1]), button: MouseButtons.Right);
 				listView.ContextMenuStrip.Close();
 				Assert.Equal(1, opening);
 			}

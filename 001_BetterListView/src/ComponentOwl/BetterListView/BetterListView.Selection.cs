@@ -28,6 +28,8 @@ namespace ComponentOwl.BetterListView
 		private Timer autoScrollTimer;
 		/// <summary>Shows the tool tip of the element under the pointer.</summary>
 		internal ToolTip toolTip;
+		/// <summary>Runs while the pointer rests on one element.</summary>
+		private Timer hoverTimer;
 		/// <summary>What the pointer was over at its last move.</summary>
 		private BetterListViewHitTestInfo hitTestInfo = BetterListViewHitTestInfo.Empty;
 
@@ -80,7 +82,7 @@ namespace ComponentOwl.BetterListView
 
 		partial void SelectionMouseMove(MouseEventArgs e, ref bool handled)
 		{
-			UpdateHitTest(HitTest(e.Location));
+			UpdateHitTest(HitTest(e.Location), e.Button == MouseButtons.None);
 			if (dragSelectionBase == null || e.Button != MouseButtons.Left)
 				return;
 			if (!dragSelecting)
@@ -99,11 +101,6 @@ namespace ComponentOwl.BetterListView
 			}
 			dragSelectionPoint = e.Location;
 			UpdateDragSelection();
-			if (autoScrollTimer == null)
-			{
-				autoScrollTimer = new Timer { Interval = 50 };
-				autoScrollTimer.Tick += OnAutoScrollTick;
-			}
 			autoScrollTimer.Enabled = m_AllowAutoScroll && !ContentArea.Contains(e.Location);
 			handled = true;
 		}
@@ -199,11 +196,11 @@ namespace ComponentOwl.BetterListView
 				return;
 			BetterListViewElementBase element = elements[target];
 			BetterListViewItem targetItem = element as BetterListViewItem;
-			ItemNavigator navigator = new ItemNavigator(element, targetItem != null && SubItemFocusAllowed(targetItem) ? focusedItemInfo.ColumnIndex : 0);
+			int column = targetItem != null && SubItemFocusAllowed(targetItem) ? focusedItemInfo.ColumnIndex : 0;
 			if (modifiers == Keys.Control)
-				SetFocusedItem(navigator, BetterListViewSelectionChangeMode.Keyboard);
+				SetFocusedItem(new ItemNavigator(element, column), BetterListViewSelectionChangeMode.Keyboard);
 			else
-				MoveFocus(navigator.Item, navigator.ColumnIndex, modifiers, BetterListViewSelectionChangeMode.Keyboard);
+				MoveFocus(element, column, modifiers, BetterListViewSelectionChangeMode.Keyboard);
 			EnsureVisible(element);
 		}
 
@@ -361,15 +358,40 @@ namespace ComponentOwl.BetterListView
 				OnDrawDragSelection(new BetterListViewDrawDragSelectionEventArgs(graphics, bounds));
 		}
 
-		/// <summary>Raises HitTestChanged when the pointer is over another element, and sets the tool tip of that element.</summary>
-		private void UpdateHitTest(BetterListViewHitTestInfo info)
+		/// <summary>Raises HitTestChanged when the pointer is over another element; with hover, waits for the pointer to rest there. Creates the tool tip and the timers on first use; they go with the control.</summary>
+		private void UpdateHitTest(BetterListViewHitTestInfo info, bool hover)
 		{
+			if (toolTip == null)
+			{
+				toolTip = new ToolTip();
+				hoverTimer = new Timer { Interval = SystemInformation.MouseHoverTime };
+				hoverTimer.Tick += OnHoverTick;
+				autoScrollTimer = new Timer { Interval = 50 };
+				autoScrollTimer.Tick += OnAutoScrollTick;
+				Disposed += (sender, e) =>
+				{
+					toolTip.Dispose();
+					hoverTimer.Dispose();
+					autoScrollTimer.Dispose();
+				};
+			}
 			if (info.Equals(hitTestInfo))
 				return;
 			BetterListViewHitTestInfo old = hitTestInfo;
 			hitTestInfo = info;
 			OnHitTestChanged(new BetterListViewHitTestChangedEventArgs(old, info));
-			ResetMouseEventArgs();
+			toolTip.Hide(this);
+			hoverTimer.Stop();
+			hoverTimer.Enabled = hover && info.Part != BetterListViewHitPart.None;
+		}
+
+		/// <summary>The pointer rests on an element: raises ItemMouseHover over an item and shows the element's tool tip.</summary>
+		private void OnHoverTick(object sender, EventArgs e)
+		{
+			hoverTimer.Stop();
+			BetterListViewHitTestInfo info = hitTestInfo;
+			if (info.Item != null)
+				OnItemMouseHover(new BetterListViewItemMouseHoverEventArgs(info.Item, info.SubItem));
 			string text = null;
 			Font font = FontItems;
 			Rectangle bounds = Rectangle.Empty;
@@ -390,23 +412,13 @@ namespace ComponentOwl.BetterListView
 				font = FontColumns;
 				bounds = info.ColumnHeader.Bounds;
 			}
-			if (toolTipOptions == BetterListViewToolTipOptions.Default && text != null && TextRenderer.MeasureText(text, font).Width <= bounds.Width)
-				text = null;
-			if (toolTip == null)
-				toolTip = new ToolTip();
-			toolTip.SetToolTip(this, text);
-		}
-
-		protected override void OnMouseHover(EventArgs e)
-		{
-			if (!readOnly && hitTestInfo.Item != null)
-				OnItemMouseHover(new BetterListViewItemMouseHoverEventArgs(hitTestInfo.Item, hitTestInfo.SubItem));
-			base.OnMouseHover(e);
+			if (text != null && (toolTipOptions == BetterListViewToolTipOptions.Always || TextRenderer.MeasureText(text, font).Width > bounds.Width))
+				toolTip.Show(text, this, PointToClient(Cursor.Position) + new Size(0, 20));
 		}
 
 		protected override void OnMouseLeave(EventArgs e)
 		{
-			UpdateHitTest(BetterListViewHitTestInfo.Empty);
+			UpdateHitTest(BetterListViewHitTestInfo.Empty, false);
 			base.OnMouseLeave(e);
 		}
 
@@ -417,6 +429,7 @@ namespace ComponentOwl.BetterListView
 				Point offset = ScrollOffset;
 				int step = ViewInternal == BetterListViewViewInternal.Tile ? TileSize.Height : itemHeight;
 				ScrollTo(offset.X, offset.Y - (int)Math.Round(e.Delta / 120f * mouseWheelScrollExtent * step));
+				UpdateHitTest(HitTest(e.Location), true);
 			}
 			base.OnMouseWheel(e);
 		}
