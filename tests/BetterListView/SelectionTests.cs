@@ -9,8 +9,8 @@ namespace Tests.BetterListViewTests
 {
 	public class SelectionTests
 	{
-		/// <summary>Opens the wheel input method to the tests.</summary>
-		private class PointerListView : TestListView
+		/// <summary>Opens OnMouseWheel to the tests.</summary>
+		private class WheelListView : TestListView
 		{
 			internal void Wheel(int delta) { OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 50, 50, delta)); }
 		}
@@ -59,7 +59,7 @@ namespace Tests.BetterListViewTests
 		}
 
 		[Fact]
-		public void ShiftSelectsTheRangeFromTheAnchor()
+		public void ShiftSelectsARangeAndAPressOnItKeepsItUntilRelease()
 		{
 			using (TestListView listView = new TestListView())
 			{
@@ -68,6 +68,10 @@ namespace Tests.BetterListViewTests
 				Assert.Equal(4, listView.SelectedItems.Count);
 				listView.Press(Keys.Shift | Keys.Up);
 				Assert.Equal(new[] { "bolero.mp3", "autumn.png", "carmen.mp3" }, Selected(listView));
+				listView.MouseDown(listView.CellCenter(listView.Items[2]));
+				Assert.Equal(3, listView.SelectedItems.Count);
+				listView.MouseUp(listView.CellCenter(listView.Items[2]));
+				Assert.Equal(new[] { "autumn.png" }, Selected(listView));
 			}
 		}
 
@@ -199,17 +203,17 @@ namespace Tests.BetterListViewTests
 		[Fact]
 		public void WheelScrollsAndRightClickOpensTheContextMenu()
 		{
-			using (PointerListView listView = new PointerListView())
+			using (WheelListView listView = new WheelListView())
 			{
 				listView.Form.ClientSize = new Size(400, 80);
 				listView.Wheel(-120);
 				Assert.Equal(2 * listView.Items[1].Bounds.Y, listView.ScrollOffset.Y);
 				int opening = 0;
-				listView.ContextMenuStrip = new ContextMenuStrip();
-				listView.ContextMenuStrip.Items.Add("Open");
-				listView.ContextMenuStrip.Opening += (sender, e) => opening++;
+				ContextMenuStrip menu = listView.ContextMenuStrip = new ContextMenuStrip();
+				menu.Items.Add("Open");
+				menu.Opening += (sender, e) => opening++;
 				listView.Click(listView.CellCenter(listView.Items[1]), button: MouseButtons.Right);
-				listView.ContextMenuStrip.Close();
+				menu.Close();
 				Assert.Equal(1, opening);
 			}
 		}
