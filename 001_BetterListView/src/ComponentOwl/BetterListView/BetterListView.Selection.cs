@@ -25,6 +25,7 @@ namespace ComponentOwl.BetterListView
 		private bool dragSelecting;
 		/// <summary>Whether items in the rectangle invert their selection (Ctrl with DragSelectionInversion).</summary>
 		private bool dragSelectionInvert;
+		/// <summary>Scrolls while a drag selection holds the pointer outside the items.</summary>
 		private Timer autoScrollTimer;
 		/// <summary>Shows the tool tip of the element under the pointer.</summary>
 		internal ToolTip toolTip;
@@ -141,6 +142,9 @@ namespace ComponentOwl.BetterListView
 
 		partial void SelectionKeyDown(KeyEventArgs e, ref bool handled)
 		{
+			// The keys handled here: Enter, and Space through Down (Space, PageUp, PageDown, End, Home, Left, Up, Right, Down).
+			if ((e.KeyCode < Keys.Space || e.KeyCode > Keys.Down) && e.KeyCode != Keys.Enter)
+				return;
 			Keys modifiers = ModifierKeysState & (Keys.Control | Keys.Shift);
 			List<BetterListViewElementBase> elements = NavigationElements();
 			int index = elements.IndexOf(focusedItemInfo.Item);
@@ -353,8 +357,10 @@ namespace ComponentOwl.BetterListView
 
 		partial void PaintDragSelection(Graphics graphics)
 		{
+			if (!dragSelecting)
+				return;
 			Rectangle bounds = Rectangle.Intersect(ToClient(DragSelectionBounds), ContentArea);
-			if (dragSelecting && bounds.Width > 1 && bounds.Height > 1)
+			if (bounds.Width > 1 && bounds.Height > 1)
 				OnDrawDragSelection(new BetterListViewDrawDragSelectionEventArgs(graphics, bounds));
 		}
 
