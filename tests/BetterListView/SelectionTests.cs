@@ -212,7 +212,7 @@ namespace Tests.BetterListViewTests
 				ContextMenuStrip menu = listView.ContextMenuStrip = new ContextMenuStrip();
 				menu.Items.Add("Open");
 				menu.Opening += (sender, e) => opening++;
-				listView.Click(listView.CellCenter(listView.Items[1]), button: MouseButtons.Right);
+				listView.Click(listView.CellCenter(listView.Items[2]), button: MouseButtons.Right);
 				menu.Close();
 				Assert.Equal(1, opening);
 			}

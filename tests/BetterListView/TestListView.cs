@@ -6,9 +6,6 @@ using Xunit;
 // Mono's WinForms crashes when test classes show forms on parallel threads.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Mono's Windows Forms crashes with forms on parallel threads: the test classes run one after another.
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Tests.BetterListViewTests
 {
 	/// <summary>The control in a shown form, with its protected input methods opened to the tests.</summary>

@@ -162,15 +162,8 @@ namespace ComponentOwl.BetterListView
 			dragExpandTimer.Stop();
 			BetterListViewGroup group = dragExpandGroup;
 			dragExpandGroup = null;
-			if (group == null || group.isExpanded)
-				return;
-			RunDragDropStep(() =>
-			{
-				group.isExpanded = true;
-				Invalidate(BetterListViewInvalidationLevel.MeasureContent, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
-				RefreshView();
-				OnGroupExpand(new BetterListViewGroupExpandEventArgs(group));
-			});
+			if (group != null)
+				RunDragDropStep(() => SetGroupExpanded(group, true, BetterListViewSelectionChangeMode.Mouse));
 		}
 
 		/// <summary>Runs a step of drag and drop; an exception thrown in it goes to DragDropException instead of escaping.</summary>

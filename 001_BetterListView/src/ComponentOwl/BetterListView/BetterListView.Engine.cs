@@ -847,8 +847,7 @@ namespace ComponentOwl.BetterListView
 			}
 			if (!ContentArea.Contains(point))
 				return BetterListViewHitTestInfo.Empty;
-			Point offset = ScrollOffset;
-			Point content = new Point(point.X + offset.X, point.Y + offset.Y - headerHeight);
+			Point content = ToContent(point);
 			foreach (BetterListViewGroup group in visibleGroups)
 			{
 				if (group.Bounds.Contains(content))
