@@ -181,12 +181,7 @@ namespace ComponentOwl.BetterListView
 			searchItem = found;
 			if (found != null)
 			{
-				SelectionSnapshot before = CurrentSelectionSnapshot;
-				focusedItemInfo = new ItemNavigator(found, 0);
-				selectedItems.Clear();
-				selectedItems.Add(found);
-				Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
-				CheckSelectedIndexChanged(before, BetterListViewSelectionChangeMode.Keyboard);
+				MoveFocus(found, 0, Keys.None, BetterListViewSelectionChangeMode.Keyboard);
 				EnsureVisible(found);
 			}
 			OnItemSearch(new BetterListViewItemSearchEventArgs(found, searchString));
