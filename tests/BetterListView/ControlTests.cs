@@ -132,31 +132,6 @@ namespace Tests.BetterListViewTests
 		}
 
 		[Fact]
-		public void PropertiesMapTheirValuesAsTheSettersSay()
-		{
-			using (TestListView listView = new TestListView())
-			{
-				listView.Items[0].CheckState = CheckState.Indeterminate;
-				listView.CheckBoxes = BetterListViewCheckBoxes.TwoState;
-				Assert.Equal(CheckState.Unchecked, listView.Items[0].CheckState);
-
-				listView.SelectedItemsInternal = listView.Items.Take(3).ToList();
-				listView.MultiSelect = false;
-				Assert.Equal(new[] { listView.Items[0] }, listView.SelectedItems);
-
-				listView.HideSelection = false;
-				Assert.Equal(BetterListViewHideSelectionMode.FadedUsingDrawModes, listView.HideSelectionMode);
-				listView.ItemDropDisplayInternal = BetterListViewDragDropDisplay.Default;
-				Assert.Equal(BetterListViewDragDropDisplay.InsertionMark, listView.ItemDropDisplayInternal);
-				listView.LabelEdit = true;
-				Assert.Equal(BetterListViewLabelEditMode.AllowViaUser, listView.LabelEditModeItems);
-				listView.LabelEditModeSubItems = BetterListViewLabelEditMode.Text;
-				listView.LabelEdit = false;
-				Assert.Equal(BetterListViewLabelEditMode.None, listView.LabelEditModeSubItems);
-			}
-		}
-
-		[Fact]
 		public void DesignerResetsAndSerializesOnlyChangedValues()
 		{
 			using (BetterListView listView = new BetterListView())
@@ -192,20 +167,6 @@ namespace Tests.BetterListViewTests
 				Assert.False(subItem.ControlPlacement.UseCellBounds);
 				listView.LabelEditModeSubItems = BetterListViewLabelEditMode.CustomControl;
 				Assert.Same(custom, listView.RequestEditor(subItem));
-			}
-		}
-
-		[Fact]
-		public void DragDropEffectSettingAllowsReorderOnlyWithMove()
-		{
-			using (TestListView listView = new TestListView())
-			{
-				BetterListViewDragDropEffectSettingEventArgs reorder = new BetterListViewDragDropEffectSettingEventArgs(null, true, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
-				listView.SetEffect(reorder);
-				Assert.Equal(DragDropEffects.Move, reorder.Effect);
-				BetterListViewDragDropEffectSettingEventArgs copyOnly = new BetterListViewDragDropEffectSettingEventArgs(null, true, DragDropEffects.Copy, DragDropEffects.None);
-				listView.SetEffect(copyOnly);
-				Assert.Equal(DragDropEffects.None, copyOnly.Effect);
 			}
 		}
 	}

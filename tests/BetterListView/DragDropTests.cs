@@ -33,6 +33,8 @@ namespace Tests.BetterListViewTests
 			{
 				listView.AllowDrop = true;
 				Assert.True(((Control)listView).AllowDrop);
+				listView.ItemDropDisplayInternal = BetterListViewDragDropDisplay.Default;
+				Assert.Equal(BetterListViewDragDropDisplay.InsertionMark, listView.ItemDropDisplayInternal);
 				listView.Items[1].Selected = true;
 				listView.Items[3].Selected = true;
 				DataObject data = BetterListView.CreateDragData(listView.SelectedItems.ToList());

@@ -86,6 +86,8 @@ namespace Tests.BetterListViewTests
 				listView.Click(listView.CellCenter(item, 1));
 				Assert.True(listView.IsEditRunning(false));
 				Assert.Contains(listView.Controls.Cast<Control>(), control => control.Text == "Picture");
+				listView.LabelEdit = false;
+				Assert.Equal(BetterListViewLabelEditMode.None, listView.LabelEditModeSubItems);
 			}
 		}
 

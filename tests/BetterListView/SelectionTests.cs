@@ -37,6 +37,8 @@ namespace Tests.BetterListViewTests
 				Assert.Equal(new[] { 2, 3, 2, 2 }, new[] { items, item, index, focus });
 				listView.Click(listView.CellCenter(listView.Items[3]), Keys.Control);
 				Assert.Equal(new[] { "bolero.mp3", "carmen.mp3" }, Selected(listView));
+				listView.HideSelection = false;
+				Assert.Equal(BetterListViewHideSelectionMode.FadedUsingDrawModes, listView.HideSelectionMode);
 			}
 		}
 
@@ -94,7 +96,9 @@ namespace Tests.BetterListViewTests
 		{
 			using (TestListView listView = new TestListView())
 			{
+				listView.SelectedItemsInternal = listView.Items.Take(3).ToList();
 				listView.MultiSelect = false;
+				Assert.Equal(new[] { listView.Items[0] }, listView.SelectedItems);
 				listView.Click(listView.CellCenter(listView.Items[1]));
 				listView.Click(listView.CellCenter(listView.Items[3]), Keys.Shift);
 				listView.Click(listView.CellCenter(listView.Items[4]), Keys.Control);
@@ -107,7 +111,9 @@ namespace Tests.BetterListViewTests
 		{
 			using (TestListView listView = new TestListView())
 			{
+				listView.Items[0].CheckState = CheckState.Indeterminate;
 				listView.CheckBoxes = BetterListViewCheckBoxes.TwoState;
+				Assert.Equal(CheckState.Unchecked, listView.Items[0].CheckState);
 				int check = 0, checkedCount = 0, changed = 0;
 				listView.ItemCheck += (sender, e) => check++;
 				listView.ItemChecked += (sender, e) => checkedCount++;

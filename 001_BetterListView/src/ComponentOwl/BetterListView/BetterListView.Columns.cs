@@ -121,11 +121,11 @@ namespace ComponentOwl.BetterListView
 				return;
 			EndColumnDrag();
 			BetterListViewColumnHeader column = info.ColumnHeader;
-			int width = TextRenderer.MeasureText(column.Text, FontColumns).Width + 2 * Padding;
+			int width = TextRenderer.MeasureText(column.Text, FontColumns).Width + 2 * ElementPadding;
 			foreach (BetterListViewItem item in items)
 			{
-				int offset = column.Index == 0 ? GetTextOffset(item) : Padding;
-				width = Math.Max(width, offset + TextRenderer.MeasureText(CellText(item, column.Index), FontItems).Width + Padding);
+				int offset = column.Index == 0 ? GetTextOffset(item) : ElementPadding;
+				width = Math.Max(width, offset + TextRenderer.MeasureText(CellText(item, column.Index), FontItems).Width + ElementPadding);
 			}
 			width = Math.Min(width, maximumAutoSizeWidth);
 			if (width != column.Width)

@@ -62,7 +62,8 @@ namespace ComponentOwl.BetterListView
 	{
 		internal const int CheckBoxSize = 13;
 		internal const int ExpandButtonSize = 11;
-		internal const int Padding = 3;
+		/// <summary>Space around the parts of an element (check box, image, text) and its edges.</summary>
+		internal const int ElementPadding = 3;
 
 		#region Fields
 
@@ -630,9 +631,9 @@ namespace ComponentOwl.BetterListView
 		{
 			ImageList imageList = CurrentImageList;
 			int imageHeight = imageList != null ? imageList.ImageSize.Height : 0;
-			headerHeight = ColumnHeadersVisible ? FontColumns.Height + 2 * Padding + 2 : 0;
-			itemHeight = Math.Max(Math.Max(FontItems.Height, imageHeight), CheckBoxSize) + 2 * Padding;
-			groupHeaderHeight = FontGroups.Height + 2 * Padding + 2;
+			headerHeight = ColumnHeadersVisible ? FontColumns.Height + 2 * ElementPadding + 2 : 0;
+			itemHeight = Math.Max(Math.Max(FontItems.Height, imageHeight), CheckBoxSize) + 2 * ElementPadding;
+			groupHeaderHeight = FontGroups.Height + 2 * ElementPadding + 2;
 			BetterListViewViewInternal view = ViewInternal;
 
 			int x = 0;
@@ -655,7 +656,7 @@ namespace ComponentOwl.BetterListView
 			if (view == BetterListViewViewInternal.Details && uc_useHScroll)
 			{
 				foreach (BetterListViewItem item in itemsInDisplayOrder)
-					rowWidth = Math.Max(rowWidth, GetTextOffset(item) + TextRenderer.MeasureText(item.Text, FontItems).Width + 2 * Padding);
+					rowWidth = Math.Max(rowWidth, GetTextOffset(item) + TextRenderer.MeasureText(item.Text, FontItems).Width + 2 * ElementPadding);
 			}
 			Size tile = TileSize;
 			int tilesPerRow = Math.Max(1, viewWidth / Math.Max(1, tile.Width));
@@ -780,12 +781,12 @@ namespace ComponentOwl.BetterListView
 		/// <summary>Left edge of an item's text in its first cell, after the check box and the image.</summary>
 		internal int GetTextOffset(BetterListViewItem item)
 		{
-			int offset = Padding;
+			int offset = ElementPadding;
 			if (m_CheckBoxes != BetterListViewCheckBoxes.Hide)
-				offset += CheckBoxSize + Padding;
+				offset += CheckBoxSize + ElementPadding;
 			ImageList imageList = CurrentImageList;
 			if (imageList != null && (item.ImageIndex >= 0 || m_CheckBoxesAlign))
-				offset += imageList.ImageSize.Width + Padding;
+				offset += imageList.ImageSize.Width + ElementPadding;
 			return offset;
 		}
 
@@ -806,19 +807,19 @@ namespace ComponentOwl.BetterListView
 			{
 				int left = GetTextOffset(item);
 				int lineHeight = FontItems.Height;
-				int top = cell.Y + Padding + Math.Min(columnIndex, Math.Max(0, (cell.Height - 2 * Padding) / lineHeight - 1)) * lineHeight;
-				return new Rectangle(cell.X + left, top, Math.Max(0, cell.Width - left - Padding), lineHeight);
+				int top = cell.Y + ElementPadding + Math.Min(columnIndex, Math.Max(0, (cell.Height - 2 * ElementPadding) / lineHeight - 1)) * lineHeight;
+				return new Rectangle(cell.X + left, top, Math.Max(0, cell.Width - left - ElementPadding), lineHeight);
 			}
-			int offset = columnIndex == 0 ? GetTextOffset(item) : Padding;
-			return new Rectangle(cell.X + offset, cell.Y, Math.Max(0, cell.Width - offset - Padding), cell.Height);
+			int offset = columnIndex == 0 ? GetTextOffset(item) : ElementPadding;
+			return new Rectangle(cell.X + offset, cell.Y, Math.Max(0, cell.Width - offset - ElementPadding), cell.Height);
 		}
 
 		/// <summary>Content bounds of an item's check box.</summary>
 		internal Rectangle GetCheckBoxBounds(BetterListViewItem item)
 		{
 			Rectangle cell = GetCellBounds(item, 0);
-			int top = ViewInternal == BetterListViewViewInternal.Tile ? cell.Y + Padding : cell.Y + (cell.Height - CheckBoxSize) / 2;
-			return new Rectangle(cell.X + Padding, top, CheckBoxSize, CheckBoxSize);
+			int top = ViewInternal == BetterListViewViewInternal.Tile ? cell.Y + ElementPadding : cell.Y + (cell.Height - CheckBoxSize) / 2;
+			return new Rectangle(cell.X + ElementPadding, top, CheckBoxSize, CheckBoxSize);
 		}
 
 		/// <summary>Content bounds of a group's expand button, or empty when it has none.</summary>
@@ -826,7 +827,7 @@ namespace ComponentOwl.BetterListView
 		{
 			if (!showGroupExpandButtons || !group.AllowShowExpandButton || group.Bounds.IsEmpty)
 				return Rectangle.Empty;
-			return new Rectangle(group.Bounds.X + Padding + 2, group.Bounds.Y + (group.Bounds.Height - ExpandButtonSize) / 2, ExpandButtonSize, ExpandButtonSize);
+			return new Rectangle(group.Bounds.X + ElementPadding + 2, group.Bounds.Y + (group.Bounds.Height - ExpandButtonSize) / 2, ExpandButtonSize, ExpandButtonSize);
 		}
 
 		/// <summary>Tells what is at a client point.</summary>
@@ -1131,21 +1132,21 @@ namespace ComponentOwl.BetterListView
 			BetterListViewGroup group = eventArgs.Group;
 			Rectangle bounds = eventArgs.Bounds;
 			Rectangle button = GetExpandButtonBounds(group);
-			int left = bounds.X + Padding;
+			int left = bounds.X + ElementPadding;
 			if (!button.IsEmpty)
 			{
 				Painter.PaintExpandButton(eventArgs.Graphics, ToClient(button), group.IsExpanded, ForeColorGroups);
-				left = ToClient(button).Right + Padding;
+				left = ToClient(button).Right + ElementPadding;
 			}
 			if (groupImageList != null && group.ImageIndex >= 0 && group.ImageIndex < groupImageList.Images.Count)
 			{
 				groupImageList.Draw(eventArgs.Graphics, left, bounds.Y + (bounds.Height - groupImageList.ImageSize.Height) / 2, group.ImageIndex);
-				left += groupImageList.ImageSize.Width + Padding;
+				left += groupImageList.ImageSize.Width + ElementPadding;
 			}
-			Rectangle textBounds = new Rectangle(left, bounds.Y, Math.Max(0, bounds.Right - left - Padding), bounds.Height);
+			Rectangle textBounds = new Rectangle(left, bounds.Y, Math.Max(0, bounds.Right - left - ElementPadding), bounds.Height);
 			Painter.PaintText(eventArgs.Graphics, group.Header, FontGroups, textBounds, ForeColorGroups, group.HeaderAlignmentHorizontal);
 			using (Pen pen = new Pen(ForeColorGroups))
-				eventArgs.Graphics.DrawLine(pen, bounds.X + Padding, bounds.Bottom - 2, bounds.Right - Padding, bounds.Bottom - 2);
+				eventArgs.Graphics.DrawLine(pen, bounds.X + ElementPadding, bounds.Bottom - 2, bounds.Right - ElementPadding, bounds.Bottom - 2);
 			if (drawGroupHandler != null)
 			{
 				drawGroupHandler(this, eventArgs);
@@ -1213,8 +1214,8 @@ namespace ComponentOwl.BetterListView
 			if (imageList != null && item.ImageIndex >= 0 && item.ImageIndex < imageList.Images.Count)
 			{
 				Rectangle cell = ToClient(GetCellBounds(item, 0));
-				int left = cell.X + Padding + (m_CheckBoxes != BetterListViewCheckBoxes.Hide ? CheckBoxSize + Padding : 0);
-				int top = ViewInternal == BetterListViewViewInternal.Tile ? cell.Y + Padding : cell.Y + (cell.Height - imageList.ImageSize.Height) / 2;
+				int left = cell.X + ElementPadding + (m_CheckBoxes != BetterListViewCheckBoxes.Hide ? CheckBoxSize + ElementPadding : 0);
+				int top = ViewInternal == BetterListViewViewInternal.Tile ? cell.Y + ElementPadding : cell.Y + (cell.Height - imageList.ImageSize.Height) / 2;
 				imageList.Draw(graphics, left, top, item.ImageIndex);
 			}
 			int cellCount = ViewInternal == BetterListViewViewInternal.Details ? 1 : (ViewInternal == BetterListViewViewInternal.Tile ? item.SubItems.Count : Math.Min(columns.Count, item.SubItems.Count));

@@ -584,6 +584,7 @@ namespace ComponentOwl.BetterListView
 				while (current != previous);
 			}
 		}
+
 		[System.ComponentModel.Category("Action")]
 		[System.ComponentModel.Description("Occurs after a column header click has been handled")]
 		public event BetterListViewColumnClickedEventHandler ColumnClicked
@@ -611,6 +612,7 @@ namespace ComponentOwl.BetterListView
 				while (current != previous);
 			}
 		}
+
 		[System.ComponentModel.Category("Action")]
 		[System.ComponentModel.Description("Occurs when a column header is about to be reordered")]
 		public event BetterListViewColumnReorderEventHandler ColumnReorder
@@ -638,6 +640,7 @@ namespace ComponentOwl.BetterListView
 				while (current != previous);
 			}
 		}
+
 		[System.ComponentModel.Category("Action")]
 		[System.ComponentModel.Description("Occurs when a column header has been reordered")]
 		public event BetterListViewColumnReorderedEventHandler ColumnReordered
@@ -665,6 +668,7 @@ namespace ComponentOwl.BetterListView
 				while (current != previous);
 			}
 		}
+
 		[System.ComponentModel.Category("Action")]
 		[System.ComponentModel.Description("Occurs when a group is collapsed")]
 		public event BetterListViewGroupCollapseEventHandler GroupCollapse
@@ -692,6 +696,7 @@ namespace ComponentOwl.BetterListView
 				while (current != previous);
 			}
 		}
+
 		[System.ComponentModel.Category("Action")]
 		[System.ComponentModel.Description("Occurs when a group is expanded")]
 		public event BetterListViewGroupExpandEventHandler GroupExpand
@@ -719,6 +724,7 @@ namespace ComponentOwl.BetterListView
 				while (current != previous);
 			}
 		}
+
 		[System.ComponentModel.Category("Mouse")]
 		[System.ComponentModel.Description("Occurs when the element under the mouse cursor changes")]
 		public event BetterListViewHitTestChangedEventHandler HitTestChanged
@@ -746,6 +752,7 @@ namespace ComponentOwl.BetterListView
 				while (current != previous);
 			}
 		}
+
 		[System.ComponentModel.Category("Action")]
 		[System.ComponentModel.Description("Occurs when an item is activated")]
 		public event BetterListViewItemActivateEventHandler ItemActivate
@@ -773,6 +780,7 @@ namespace ComponentOwl.BetterListView
 				while (current != previous);
 			}
 		}
+
 		[System.ComponentModel.Category("Action")]
 		[System.ComponentModel.Description("Occurs when an item check state is about to change")]
 		public event BetterListViewItemCheckEventHandler ItemCheck

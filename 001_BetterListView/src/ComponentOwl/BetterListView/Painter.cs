@@ -77,12 +77,12 @@ namespace ComponentOwl.BetterListView
 			if (eventArgs.ColumnHeaderStateInfo.Hot)
 				graphics.FillRectangle(SystemBrushes.ControlLightLight, bounds);
 			graphics.DrawLine(SystemPens.ControlDark, bounds.Right - 1, bounds.Top + 2, bounds.Right - 1, bounds.Bottom - 3);
-			int left = bounds.X + BetterListView.Padding;
-			int right = bounds.Right - BetterListView.Padding;
+			int left = bounds.X + BetterListView.ElementPadding;
+			int right = bounds.Right - BetterListView.ElementPadding;
 			if (imageList != null && column.ImageIndex >= 0 && column.ImageIndex < imageList.Images.Count)
 			{
 				imageList.Draw(graphics, left, bounds.Y + (bounds.Height - imageList.ImageSize.Height) / 2, column.ImageIndex);
-				left += imageList.ImageSize.Width + BetterListView.Padding;
+				left += imageList.ImageSize.Width + BetterListView.ElementPadding;
 			}
 			if (sortOrder != BetterListViewSortOrder.None)
 			{
@@ -92,7 +92,7 @@ namespace ComponentOwl.BetterListView
 					? new[] { new Point(right, middle + 2), new Point(right + 8, middle + 2), new Point(right + 4, middle - 2) }
 					: new[] { new Point(right, middle - 2), new Point(right + 8, middle - 2), new Point(right + 4, middle + 2) };
 				graphics.FillPolygon(enabled ? SystemBrushes.ControlDarkDark : SystemBrushes.GrayText, arrow);
-				right -= BetterListView.Padding;
+				right -= BetterListView.ElementPadding;
 			}
 			Font font = listView != null ? listView.FontColumns : Control.DefaultFont;
 			Color color = !enabled ? SystemColors.GrayText : (listView != null ? listView.ForeColorColumns : SystemColors.ControlText);
