@@ -135,5 +135,16 @@ namespace Tests.BetterListViewTests
 				Assert.False(reordered);
 			}
 		}
+
+		[Fact]
+		public void InsertedAndReplacedColumnsShowAtTheirIndex()
+		{
+			using (TestListView listView = new TestListView())
+			{
+				listView.Columns.Insert(1, new BetterListViewColumnHeader("Date", 60));
+				listView.Columns[0] = new BetterListViewColumnHeader("Title", 120);
+				Assert.Equal(new[] { 0, 120, 180, 280 }, listView.Columns.Select(column => column.Bounds.X));
+			}
+		}
 	}
 }

@@ -21,5 +21,20 @@ namespace Tests.BetterListViewTests
 				Assert.Empty(listView.Columns);
 			}
 		}
+
+		[Fact]
+		public void ItemsOfARemovedOrOutsideGroupShowOnceInTheDefaultGroup()
+		{
+			using (TestListView listView = new TestListView(groups: true))
+			{
+				listView.Items.Add("zebra.txt");
+				listView.Items[0].Group = new BetterListViewGroup("Outside");
+				listView.Groups.Remove(listView.Groups[0]);
+				Assert.Equal(new[] { "[48351]", "Pictures" }, listView.visibleGroups.Select(group => group.Header));
+				Assert.Equal(new[] { "beach.jpg", "bolero.mp3", "carmen.mp3", "aria.mp3", "zebra.txt", "autumn.png", "berlin.jpg" }, listView.visibleItems.Select(item => item.Text));
+				listView.Groups.Clear();
+				Assert.Equal(listView.Items, listView.visibleItems);
+			}
+		}
 	}
 }

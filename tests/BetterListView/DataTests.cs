@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using ComponentOwl.BetterListView;
 using Xunit;
@@ -42,6 +43,22 @@ namespace Tests.BetterListViewTests
 				listView.DataSource = Songs;
 				Assert.Equal("song Aria", listView.Items[0].Text);
 				listView.DataSource = null;
+				Assert.Empty(listView.Items);
+			}
+		}
+
+		[Fact]
+		public void ChangesOfTheBoundBindingListRefillTheItemsUntilItIsUnbound()
+		{
+			using (BetterListView listView = new BetterListView { DisplayMember = "Title" })
+			{
+				BindingList<Song> songs = new BindingList<Song>(Songs.ToList());
+				listView.DataSource = songs;
+				songs.RemoveAt(0);
+				songs.Add(new Song { Title = "Dido" });
+				Assert.Equal(new[] { "Bolero", "Carmen", "Dido" }, listView.Items.Select(item => item.Text));
+				listView.DataSource = null;
+				songs.Add(new Song { Title = "Elektra" });
 				Assert.Empty(listView.Items);
 			}
 		}

@@ -534,9 +534,10 @@ namespace ComponentOwl.BetterListView {
 
                 group = defaultGroup;
             } else {
-                // Group resolving logic
+                // Group resolving logic: a group that is not in Groups (removed, or never added)
+                // puts the item in the default group.
 
-                group = item.Group ?? defaultGroup;
+                group = item.Group != null && ReferenceEquals(item.Group.ListView, this) ? item.Group : defaultGroup;
             }
 
             // Return back a resolved group
@@ -555,7 +556,7 @@ namespace ComponentOwl.BetterListView {
                 new ComponentOwl.BetterListView.Collections.SortedSet<BetterListViewGroup>(ComparerProvider<BetterListViewGroup>.a);
             foreach (BetterListViewItem item in items) {
                 // Ungrouped items are counted under the default group, matching FindGroupForItem.
-                BetterListViewGroup group = item.Group ?? defaultGroup;
+                BetterListViewGroup group = FindGroupForItem(item, false);
                 // The Contains check keeps a group from being added twice when many items share
                 // it.
                 if (result.Contains(group)) {

@@ -25,7 +25,13 @@ namespace ComponentOwl.BetterListView
 				Assertions.Require(value == null || value is IList || value is IListSource, "DataSource must be an IList or an IListSource");
 				if (ReferenceEquals(dataSource, value))
 					return;
+				IBindingList bindingList = DataSourceList as IBindingList;
+				if (bindingList != null)
+					bindingList.ListChanged -= OnDataSourceListChanged;
 				dataSource = value;
+				bindingList = DataSourceList as IBindingList;
+				if (bindingList != null)
+					bindingList.ListChanged += OnDataSourceListChanged;
 				FillItemsFromDataSource();
 				OnDataSourceChanged(EventArgs.Empty);
 			}
@@ -51,6 +57,18 @@ namespace ComponentOwl.BetterListView
 			}
 		}
 
+		/// <summary>The list of the data source: the IList itself or the IListSource's list; null for none.</summary>
+		private IList DataSourceList
+		{
+			get { return dataSource is IListSource ? ((IListSource)dataSource).GetList() : (IList)dataSource; }
+		}
+
+		/// <summary>A change in the bound IBindingList refills the items.</summary>
+		private void OnDataSourceListChanged(object sender, ListChangedEventArgs e)
+		{
+			FillItemsFromDataSource();
+		}
+
 		/// <summary>Replaces the items with one item per element of the data source.</summary>
 		private void FillItemsFromDataSource()
 		{
@@ -58,7 +76,7 @@ namespace ComponentOwl.BetterListView
 			try
 			{
 				items.Clear();
-				IList list = dataSource is IListSource ? ((IListSource)dataSource).GetList() : (IList)dataSource;
+				IList list = DataSourceList;
 				if (list == null)
 					return;
 				foreach (object element in list)

@@ -406,7 +406,7 @@ namespace ComponentOwl.BetterListView
 			{
 				BetterListViewColumnHeader column = (BetterListViewColumnHeader)element;
 				if (kind == ElementPropertyKind.Added)
-					headerElements.Add(column);
+					headerElements.Insert(column.Index, column);
 				else if (kind == ElementPropertyKind.Removed)
 				{
 					headerElements.Remove(column);
@@ -1035,7 +1035,7 @@ namespace ComponentOwl.BetterListView
 				sortedBounds = new Rectangle(GetHeaderBounds(sortedColumn).X, area.Y, sortedColumn.Width, area.Height);
 			bool drawSorted = !sortedBounds.IsEmpty && (m_SortedColumnsRowsHighlight == BetterListViewSortedColumnsRowsHighlight.ShowAlways
 				|| (m_SortedColumnsRowsHighlight == BetterListViewSortedColumnsRowsHighlight.ShowMultiColumnOnly && columns.Count > 1));
-			OnDrawBackground(new BetterListViewDrawBackgroundEventArgs(graphics, ClientRectangle, sortedBounds, drawSorted));
+			OnDrawBackground(new BetterListViewDrawBackgroundEventArgs(graphics, new Rectangle(0, 0, area.Width, area.Bottom), sortedBounds, drawSorted));
 
 			graphics.SetClip(area);
 			foreach (BetterListViewGroup group in visibleGroups)
@@ -1218,7 +1218,7 @@ namespace ComponentOwl.BetterListView
 				int top = ViewInternal == BetterListViewViewInternal.Tile ? cell.Y + ElementPadding : cell.Y + (cell.Height - imageList.ImageSize.Height) / 2;
 				imageList.Draw(graphics, left, top, item.ImageIndex);
 			}
-			int cellCount = ViewInternal == BetterListViewViewInternal.Details ? 1 : (ViewInternal == BetterListViewViewInternal.Tile ? item.SubItems.Count : Math.Min(columns.Count, item.SubItems.Count));
+			int cellCount = ViewInternal == BetterListViewViewInternal.Details ? 1 : (ViewInternal == BetterListViewViewInternal.Tile ? Math.Min(item.SubItems.Count, Math.Max(1, (item.Bounds.Height - 2 * ElementPadding) / FontItems.Height)) : Math.Min(columns.Count, item.SubItems.Count));
 			for (int index = 0; index < cellCount; index++)
 			{
 				BetterListViewSubItem subItem = item.SubItems[index];

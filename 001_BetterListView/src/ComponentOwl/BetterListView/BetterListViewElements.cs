@@ -271,6 +271,7 @@ namespace ComponentOwl.BetterListView
 		private readonly BetterListView ownerListView;
 		private string header;
 		private bool allowShowExpandButton = true;
+		private int imageIndex = -1;
 		internal bool isExpanded = true;
 
 		public BetterListViewGroup() : this(null, string.Empty, TextAlignmentHorizontal.Left, null)
@@ -329,7 +330,15 @@ namespace ComponentOwl.BetterListView
 
 		/// <summary>Index of the header image in ImageListGroups, -1 for none.</summary>
 		[DefaultValue(-1)]
-		public int ImageIndex { get; set; } = -1;
+		public int ImageIndex
+		{
+			get { return imageIndex; }
+			set
+			{
+				imageIndex = value;
+				OnElementChanged(ElementPropertyKind.Appearance, null);
+			}
+		}
 
 		public override BetterListView ListView
 		{
@@ -363,6 +372,7 @@ namespace ComponentOwl.BetterListView
 	{
 		private string text;
 		private int width;
+		private int imageIndex = -1;
 
 		public BetterListViewColumnHeader() : this(string.Empty, ColumnHeaderDefaults.Width)
 		{
@@ -376,7 +386,6 @@ namespace ComponentOwl.BetterListView
 		{
 			this.text = text ?? string.Empty;
 			this.width = width;
-			ImageIndex = -1;
 		}
 
 		/// <summary>Text of the header.</summary>
@@ -408,7 +417,15 @@ namespace ComponentOwl.BetterListView
 
 		/// <summary>Index of the header image in ImageListColumns, -1 for none.</summary>
 		[DefaultValue(-1)]
-		public int ImageIndex { get; set; }
+		public int ImageIndex
+		{
+			get { return imageIndex; }
+			set
+			{
+				imageIndex = value;
+				OnElementChanged(ElementPropertyKind.Appearance, null);
+			}
+		}
 
 		/// <summary>Sort order shown by the header.</summary>
 		[Browsable(false)]
@@ -485,12 +502,12 @@ namespace ComponentOwl.BetterListView
 		{
 			BetterListViewElementBase element = elements[index];
 			elements.RemoveAt(index);
-			NotifyChanged(ElementPropertyKind.Removed, element, index);
 			element.OwnerCollection = null;
+			NotifyChanged(ElementPropertyKind.Removed, element, index);
 		}
 
 		/// <summary>Removes all elements.</summary>
-		public void Clear()
+		public virtual void Clear()
 		{
 			while (elements.Count > 0)
 			{
@@ -614,6 +631,16 @@ namespace ComponentOwl.BetterListView
 		public BetterListViewSubItem Add(string text)
 		{
 			return Add(new BetterListViewSubItem(text));
+		}
+
+		/// <summary>Removes the sub-items after the first and empties its text: the item keeps its label.</summary>
+		public override void Clear()
+		{
+			while (Count > 1)
+			{
+				RemoveAt(Count - 1);
+			}
+			this[0].Text = string.Empty;
 		}
 	}
 
