@@ -13,6 +13,10 @@ namespace Tests.BetterListViewTests
 		/// <summary>The test control with its drag and drop input opened.</summary>
 		private class DropListView : TestListView
 		{
+			internal DropListView(bool groups = false) : base(groups)
+			{
+			}
+
 			/// <summary>Drags the data over a client point (the event args take screen points), dropping it when drop; returns the effect.</summary>
 			internal DragDropEffects DragTo(IDataObject data, Point point, DragDropEffects allowed, bool drop)
 			{
@@ -56,6 +60,29 @@ namespace Tests.BetterListViewTests
 				mark = -1;
 				listView.Refresh();
 				Assert.Equal(-1, mark);
+			}
+		}
+
+		[Fact]
+		public void WithGroupsShownTheMarkStaysInTheGroupAndTheEndMarkIsUnderTheLastItemShown()
+		{
+			using (DropListView listView = new DropListView(groups: true))
+			{
+				listView.AllowDrop = true;
+				DataObject data = BetterListView.CreateDragData(new List<BetterListViewItem> { listView.Items[0] });
+				int markY = -1;
+				listView.DrawInsertionMark += (sender, e) => markY = e.Bounds.Y;
+				BetterListViewItem target = listView.Items[0];
+				listView.ItemDrop += (sender, e) => target = e.TargetItem;
+				foreach (BetterListViewItem lastOfGroup in new[] { listView.Items[5], listView.Items[4] })
+				{
+					Point point = listView.CellCenter(lastOfGroup) + new Size(0, 4);
+					listView.DragTo(data, point, DragDropEffects.Move, false);
+					listView.Refresh();
+					Assert.Equal(listView.ToClient(lastOfGroup.Bounds).Bottom - 1, markY);
+					listView.DragTo(data, point, DragDropEffects.Move, true);
+					Assert.Null(target);
+				}
 			}
 		}
 

@@ -207,6 +207,33 @@ namespace Tests.BetterListViewTests
 		}
 
 		[Fact]
+		public void AllowAutoToolTipsOffShowsNoToolTipForAnItemWhoseTextDoesNotFit()
+		{
+			using (TestListView listView = new TestListView { ShowToolTips = true, AllowAutoToolTips = false })
+			{
+				listView.Items[3].Text = new string('w', 80);
+				int popup = 0;
+				BetterListViewItem hovered = null;
+				listView.ItemMouseHover += (sender, e) => hovered = e.Item;
+				listView.MouseMove(listView.CellCenter(listView.Items[4]), MouseButtons.None);
+				listView.toolTip.Popup += (sender, e) => popup++;
+				foreach (bool allow in new[] { false, true })
+				{
+					listView.AllowAutoToolTips = allow;
+					listView.MouseMove(listView.CellCenter(listView.Items[4]), MouseButtons.None);
+					listView.MouseMove(listView.CellCenter(listView.Items[3]), MouseButtons.None);
+					hovered = null;
+					for (int wait = 0; wait < 100 && hovered == null; wait++)
+					{
+						Application.DoEvents();
+						Thread.Sleep(20);
+					}
+				}
+				Assert.Equal(1, popup);
+			}
+		}
+
+		[Fact]
 		public void WheelScrollsAndRightClickOpensTheContextMenu()
 		{
 			using (WheelListView listView = new WheelListView())

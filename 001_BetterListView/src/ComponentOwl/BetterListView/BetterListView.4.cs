@@ -167,6 +167,9 @@ namespace ComponentOwl.BetterListView
 			set
 			{
 				groupHeaderBehavior = value;
+				
+				InvalidateAll(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
+				RefreshView();
 			}
 		}
 		

@@ -13,6 +13,8 @@ namespace ComponentOwl.BetterListView
 		private BetterListViewItem dragPressItem;
 		/// <summary>The item highlighted as the drop target, or null.</summary>
 		private BetterListViewItem dropHighlightItem;
+		/// <summary>At the end of a group or of the list, the item the insertion mark is drawn under; null for the top of an empty list.</summary>
+		private BetterListViewItem insertionMarkEndItem;
 		/// <summary>The collapsed group the pointer rests on while dragging, and the timer that expands it after AutoExpandDelay.</summary>
 		private BetterListViewGroup dragExpandGroup;
 		private Timer dragExpandTimer;
@@ -96,8 +98,8 @@ namespace ComponentOwl.BetterListView
 
 		/// <summary>
 		/// Sets the drag's effect through DragDropEffectSetting, shows the target under the pointer (the highlighted
-		/// item, or the insertion mark before the returned item; null for the end), and times the expansion of a
-		/// collapsed group under the pointer.
+		/// item, or the insertion mark before the returned item of the same group; null for the end of a group or of
+		/// the list), and times the expansion of a collapsed group under the pointer.
 		/// </summary>
 		private BetterListViewItem UpdateDropTarget(DragEventArgs e)
 		{
@@ -124,24 +126,27 @@ namespace ComponentOwl.BetterListView
 			BetterListViewItem target = e.Effect != DragDropEffects.None ? hit.Item : null;
 			if (e.Effect == DragDropEffects.None || (reorder ? itemDropDisplayInternal : itemDropDisplayExternal) != BetterListViewDragDropDisplay.InsertionMark)
 			{
-				ShowDropTarget(target, -1);
+				ShowDropTarget(target, -1, null);
 				return target;
 			}
+			BetterListViewItem endItem = visibleItems.Count > 0 ? visibleItems[visibleItems.Count - 1] : null;
 			if (target != null && point.Y >= ToClient(target.Bounds).Y + target.Bounds.Height / 2)
 			{
+				endItem = target;
 				int next = visibleItems.IndexOf(target) + 1;
-				target = next < visibleItems.Count ? visibleItems[next] : null;
+				target = next < visibleItems.Count && ReferenceEquals(FindGroupForItem(visibleItems[next], false), FindGroupForItem(endItem, false)) ? visibleItems[next] : null;
 			}
-			ShowDropTarget(null, target != null ? itemsInDisplayOrder.IndexOf(target) : (hit.Part == BetterListViewHitPart.None || hit.Item != null ? itemsInDisplayOrder.Count : -1));
+			ShowDropTarget(null, target != null ? itemsInDisplayOrder.IndexOf(target) : (hit.Part == BetterListViewHitPart.None || hit.Item != null ? itemsInDisplayOrder.Count : -1), endItem);
 			return target;
 		}
 
-		/// <summary>Highlights the item and sets the insertion mark (-1 for none), repainting when they change.</summary>
-		private void ShowDropTarget(BetterListViewItem item, int markIndex)
+		/// <summary>Highlights the item and sets the insertion mark (-1 for none; the end, under endItem), repainting when they change.</summary>
+		private void ShowDropTarget(BetterListViewItem item, int markIndex, BetterListViewItem endItem)
 		{
-			if (ReferenceEquals(item, dropHighlightItem) && markIndex == insertionMark.Index)
+			if (ReferenceEquals(item, dropHighlightItem) && markIndex == insertionMark.Index && ReferenceEquals(endItem, insertionMarkEndItem))
 				return;
 			dropHighlightItem = item;
+			insertionMarkEndItem = endItem;
 			insertionMark = new BetterListViewInsertionMark(markIndex, m_ColorInsertionMark);
 			Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 			RefreshView();
@@ -153,7 +158,7 @@ namespace ComponentOwl.BetterListView
 			if (dragExpandTimer != null)
 				dragExpandTimer.Stop();
 			dragExpandGroup = null;
-			ShowDropTarget(null, -1);
+			ShowDropTarget(null, -1, null);
 		}
 
 		/// <summary>Expands the collapsed group the pointer rested on for AutoExpandDelay.</summary>

@@ -121,12 +121,12 @@ namespace ComponentOwl.BetterListView
 			EndEdit(labelEditDefaultAction);
 		}
 
-		/// <summary>Ends an open edit and remembers whether the pressed item was focused and selected already.</summary>
+		/// <summary>Ends an open edit and remembers whether the item pressed once (not the second press of a double click) was focused and selected already.</summary>
 		partial void EditMouseDown(MouseEventArgs e, ref bool handled)
 		{
 			IsEditRunning(true);
 			BetterListViewItem item = HitTest(e.Location).Item;
-			editClickItem = item != null && ReferenceEquals(focusedItemInfo.Item, item) && selectedItems.Contains(item) ? item : null;
+			editClickItem = e.Clicks == 1 && item != null && ReferenceEquals(focusedItemInfo.Item, item) && selectedItems.Contains(item) ? item : null;
 		}
 
 		/// <summary>With SingleClick activation, a click on the label of the item remembered at mouse down starts editing it.</summary>

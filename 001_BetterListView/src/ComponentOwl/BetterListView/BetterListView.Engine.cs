@@ -511,12 +511,13 @@ namespace ComponentOwl.BetterListView
 					OnSelectedIndexChanged(this, EventArgs.Empty);
 				Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 			}
-			if (!ReferenceEquals(before.Focused.Item, focusedItemInfo.Item))
-				OnFocusedItemChanged(new BetterListViewFocusedItemChangedEventArgs(before.Focused.Item as BetterListViewItem, focusedItemInfo.Item as BetterListViewItem));
+			BetterListViewItem focusedBefore = before.Focused.Item as BetterListViewItem;
+			if (!ReferenceEquals(focusedBefore, FocusedItem))
+				OnFocusedItemChanged(new BetterListViewFocusedItemChangedEventArgs(focusedBefore, FocusedItem));
 			RefreshView();
 		}
 
-		/// <summary>Moves focus to the element and column; raises FocusedItemChanged when the element changes.</summary>
+		/// <summary>Moves focus to the element and column; raises FocusedItemChanged when the focused item changes.</summary>
 		internal void SetFocusedItem(ItemNavigator navigator, BetterListViewSelectionChangeMode mode)
 		{
 			SelectionSnapshot before = CurrentSelectionSnapshot;
@@ -1091,7 +1092,7 @@ namespace ComponentOwl.BetterListView
 				}
 				else
 				{
-					Rectangle item = itemsInDisplayOrder.Count > 0 ? ToClient(itemsInDisplayOrder[itemsInDisplayOrder.Count - 1].Bounds) : ContentArea;
+					Rectangle item = insertionMarkEndItem != null ? ToClient(insertionMarkEndItem.Bounds) : new Rectangle(ContentArea.Location, new Size(ContentArea.Width, 1));
 					bounds = new Rectangle(item.X, item.Bottom - 1, item.Width, 3);
 				}
 				OnDrawInsertionMark(new BetterListViewDrawInsertionMarkEventArgs(graphics, new BetterListViewInsertionMark(insertionMark.Index, m_ColorInsertionMark), bounds));

@@ -418,7 +418,7 @@ namespace ComponentOwl.BetterListView
 				font = FontColumns;
 				bounds = info.ColumnHeader.Bounds;
 			}
-			if (text != null && (toolTipOptions == BetterListViewToolTipOptions.Always || TextRenderer.MeasureText(text, font).Width > bounds.Width))
+			if (text != null && (toolTipOptions == BetterListViewToolTipOptions.Always || ((info.Item == null || m_AllowAutoToolTips) && TextRenderer.MeasureText(text, font).Width > bounds.Width)))
 				toolTip.Show(text, this, PointToClient(Cursor.Position) + new Size(0, 20));
 		}
 
