@@ -86,13 +86,12 @@ namespace Parse
         }
 
         /// <summary>
-        /// POSTs the object to &lt;server&gt;/classes/&lt;className&gt;. The request is over when this
-        /// returns (callers drop the task and end), so the task is already completed or faulted.
+        /// POSTs the object to &lt;server&gt;/classes/&lt;className&gt; in the background: the task
+        /// ends when the server has answered, or faults.
         /// </summary>
         public Task CreateObject(ParseObject obj)
         {
-            var result = new TaskCompletionSource<ParseObject>();
-            try
+            return Task.Run(() =>
             {
                 string server = Environment.GetEnvironmentVariable("PARSE_SERVER_URL");
                 if (string.IsNullOrEmpty(server))
@@ -113,13 +112,7 @@ namespace Parse
                 using (request.GetResponse())
                 {
                 }
-                result.SetResult(obj);
-            }
-            catch (Exception e)
-            {
-                result.SetException(e);
-            }
-            return result.Task;
+            });
         }
     }
 }

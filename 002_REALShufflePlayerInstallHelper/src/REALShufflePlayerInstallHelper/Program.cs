@@ -32,11 +32,10 @@ namespace REALShufflePlayerInstallHelper
             }
             catch(Exception e)
             {
-
+                Environment.ExitCode = 1;
             }
 
-            // This runs even when registration failed, since the block above swallows every
-            // exception.
+            // This runs even when registration failed: the block above only sets the exit code.
             try
             {
                 string version = string.Empty;
@@ -65,6 +64,7 @@ namespace REALShufflePlayerInstallHelper
                 }
 
                 var task = client.CreateObject(instClass);
+                task.Wait();
 
             } catch (Exception e)
             {

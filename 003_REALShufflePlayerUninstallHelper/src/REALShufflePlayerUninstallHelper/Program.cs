@@ -32,6 +32,7 @@ namespace REALShufflePlayerUninstallHelper
             }
             catch (Exception)
             {
+                Environment.ExitCode = 1;
             }
 
             try
@@ -71,7 +72,7 @@ namespace REALShufflePlayerUninstallHelper
                     dataObject["Version"] = "Unknown";
                 }
 
-                client.CreateObject(dataObject);
+                client.CreateObject(dataObject).Wait();
 
             }
             catch (Exception)
