@@ -88,6 +88,10 @@ namespace Tests.BetterListViewTests
 				Assert.Contains(listView.Controls.Cast<Control>(), control => control.Text == "Picture");
 				listView.LabelEdit = false;
 				Assert.Equal(BetterListViewLabelEditMode.None, listView.LabelEditModeSubItems);
+				// The item mode is None already: the sub-item mode is cleared all the same.
+				listView.LabelEditModeSubItems = BetterListViewLabelEditMode.Text;
+				listView.LabelEdit = false;
+				Assert.False(listView.LabelEdit);
 			}
 		}
 

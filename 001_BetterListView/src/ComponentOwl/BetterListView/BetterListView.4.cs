@@ -485,7 +485,7 @@ namespace ComponentOwl.BetterListView
 				// LabelEditModeItems.
 				BetterListViewLabelEditMode labelEditMode = value ? BetterListViewLabelEditMode.AllowViaUser : BetterListViewLabelEditMode.None;
 				
-				if (this.labelEditModeItems == labelEditMode)
+				if (this.labelEditModeItems == labelEditMode && this.LabelEdit == value)
 					return;
 				
 				this.labelEditModeItems = labelEditMode;
