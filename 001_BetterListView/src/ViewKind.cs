@@ -3,8 +3,8 @@
 
 internal enum ViewKind
 {
-	Code0,
-	Code1,
-	Code2,
-	Code3
+	SizeAll,
+	VSplit,
+	Custom,
+	Hand
 }

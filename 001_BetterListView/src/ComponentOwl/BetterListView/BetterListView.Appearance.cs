@@ -25,19 +25,19 @@ namespace ComponentOwl.BetterListView
             {
             switch (kind)
                 {
-                case ViewKind.Code0:
+                case ViewKind.SizeAll:
                     Cursor = Cursors.SizeAll;
                 break;
 
-                case ViewKind.Code1:
+                case ViewKind.VSplit:
                     Cursor = Cursors.VSplit;
                 break;
 
-                case ViewKind.Code2:
+                case ViewKind.Custom:
                     Cursor = m_CustomCursor;
                 break;
 
-                case ViewKind.Code3:
+                case ViewKind.Hand:
                     // This case sets the cursor through the native call instead of the Cursor
                     // property, so Cursor keeps its previous value.
                     NativeMethods.SetCursor(NativeMethods.LoadCursor(0, 32649));

@@ -52,7 +52,7 @@ namespace ComponentOwl.BetterListView
 					EndColumnDrag();
 				if (e.Y < headerHeight && HitTest(e.Location).Part == BetterListViewHitPart.ColumnHeaderBorder)
 				{
-					ApplyCursor(ViewKind.Code1);
+					ApplyCursor(ViewKind.VSplit);
 					columnCursor = true;
 				}
 				else
@@ -74,7 +74,7 @@ namespace ComponentOwl.BetterListView
 				if (reorderIndex < 0 && (columnReorderMode == BetterListViewColumnReorderMode.Disabled
 					|| (Math.Abs(e.X - pressedPoint.X) <= drag.Width / 2 && Math.Abs(e.Y - pressedPoint.Y) <= drag.Height / 2)))
 					return;
-				ApplyCursor(ViewKind.Code0);
+				ApplyCursor(ViewKind.SizeAll);
 				columnCursor = true;
 				reorderIndex = 0;
 				while (reorderIndex < headerElements.Count && e.X > GetHeaderBounds(headerElements[reorderIndex]).X + headerElements[reorderIndex].Width / 2)
@@ -105,7 +105,7 @@ namespace ComponentOwl.BetterListView
 			{
 				ReorderColumn(pressed, insertIndex);
 			}
-			else if (pressed.h(this) == BetterListViewColumnHeaderStyle.Clickable && HitTest(e.Location).ColumnHeader == pressed)
+			else if (pressed.ResolveStyle(this) == BetterListViewColumnHeaderStyle.Clickable && HitTest(e.Location).ColumnHeader == pressed)
 			{
 				ClickColumn(pressed);
 			}

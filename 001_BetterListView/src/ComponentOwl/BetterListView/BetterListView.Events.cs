@@ -553,7 +553,7 @@ namespace ComponentOwl.BetterListView {
         /// </summary>
         private IEnumerable<BetterListViewGroup> GetDistinctGroups(IEnumerable<BetterListViewItem> items) {
             ComponentOwl.BetterListView.Collections.SortedSet<BetterListViewGroup> result =
-                new ComponentOwl.BetterListView.Collections.SortedSet<BetterListViewGroup>(ComparerProvider<BetterListViewGroup>.a);
+                new ComponentOwl.BetterListView.Collections.SortedSet<BetterListViewGroup>(ComparerProvider<BetterListViewGroup>.ByIndex);
             foreach (BetterListViewItem item in items) {
                 // Ungrouped items are counted under the default group, matching FindGroupForItem.
                 BetterListViewGroup group = FindGroupForItem(item, false);

@@ -530,7 +530,7 @@ namespace ComponentOwl.BetterListView
 			eventArgs.DrawSortedColumn = eventArgs.DrawSortedColumn && (ViewInternal == BetterListViewViewInternal.DetailsColumns);
 			// Default background is painted before the host handler runs, so a handler draws on
 			// top of it and can overlay but not suppress it.
-			Painter.aa(eventArgs, BackgroundImage, BackgroundImageAlignment, BackgroundImageLayout, BackgroundImageOpacity, BackColor, ColorSortedColumn, Enabled);
+			Painter.PaintBackground(eventArgs, BackgroundImage, BackgroundImageAlignment, BackgroundImageLayout, BackgroundImageOpacity, BackColor, ColorSortedColumn, Enabled);
 			if (this.drawBackgroundHandler != null)
 			{
 				this.drawBackgroundHandler((object)this, eventArgs);
@@ -541,13 +541,13 @@ namespace ComponentOwl.BetterListView
 		{
 			// Header style is resolved per column against this list view; a style of None skips
 			// default painting, but the host handler is still raised.
-			BetterListViewColumnHeaderStyle style = eventArgs.ColumnHeader.h(this);
+			BetterListViewColumnHeaderStyle style = eventArgs.ColumnHeader.ResolveStyle(this);
 			if (style != BetterListViewColumnHeaderStyle.None)
 			{
 				// When the control is disabled the sort arrow is hidden by painting with no sort
 				// order, whatever the column's actual state.
 				BetterListViewSortOrder sortOrder = Enabled ? eventArgs.ColumnHeaderStateInfo.SortOrder : BetterListViewSortOrder.None;
-				Painter.d(eventArgs, this.ImageListColumns, sortOrder, Enabled, ColumnHeaderDefaults.MaximumTextLines);
+				Painter.PaintColumnHeader(eventArgs, this.ImageListColumns, sortOrder, Enabled, ColumnHeaderDefaults.MaximumTextLines);
 			}
 			// The host handler runs after default painting, so its drawing lands on top of the
 			// standard header.

@@ -432,7 +432,7 @@ namespace ComponentOwl.BetterListView
 		public BetterListViewSortOrder SortOrder { get; internal set; }
 
 		/// <summary>Resolves the style of this header from the control's HeaderStyle.</summary>
-		internal BetterListViewColumnHeaderStyle h(BetterListView listView)
+		internal BetterListViewColumnHeaderStyle ResolveStyle(BetterListView listView)
 		{
 			switch (listView.HeaderStyle)
 			{

@@ -261,7 +261,7 @@ namespace ComponentOwl.BetterListView
 	internal static class ComparerProvider<T> where T : BetterListViewElementBase
 	{
 		/// <summary>Orders elements by their index in their collection (elements in none first).</summary>
-		internal static readonly IComparer<T> a = Comparer<T>.Create((x, y) => x.Index.CompareTo(y.Index));
+		internal static readonly IComparer<T> ByIndex = Comparer<T>.Create((x, y) => x.Index.CompareTo(y.Index));
 	}
 
 	/// <summary>Argument checks.</summary>

@@ -9,7 +9,7 @@ namespace ComponentOwl.BetterListView
 	internal static class Painter
 	{
 		/// <summary>Paints the background: color, the sorted column, and the background image per alignment, layout and opacity.</summary>
-		internal static void aa(BetterListViewDrawBackgroundEventArgs eventArgs, Image image, ContentAlignment alignment, ImageLayout layout, byte opacity, Color backColor, Color sortedColumnColor, bool enabled)
+		internal static void PaintBackground(BetterListViewDrawBackgroundEventArgs eventArgs, Image image, ContentAlignment alignment, ImageLayout layout, byte opacity, Color backColor, Color sortedColumnColor, bool enabled)
 		{
 			Graphics graphics = eventArgs.Graphics;
 			Rectangle bounds = eventArgs.Bounds;
@@ -68,7 +68,7 @@ namespace ComponentOwl.BetterListView
 		}
 
 		/// <summary>Paints a column header: its frame, image, text and sort arrow.</summary>
-		internal static void d(BetterListViewDrawColumnHeaderEventArgs eventArgs, ImageList imageList, BetterListViewSortOrder sortOrder, bool enabled, int maximumTextLines)
+		internal static void PaintColumnHeader(BetterListViewDrawColumnHeaderEventArgs eventArgs, ImageList imageList, BetterListViewSortOrder sortOrder, bool enabled, int maximumTextLines)
 		{
 			Graphics graphics = eventArgs.Graphics;
 			Rectangle bounds = eventArgs.Bounds;
