@@ -232,7 +232,7 @@ namespace ComponentOwl.BetterListView
                     // Walks Items, not the control's own enumerator used below. Each change is
                     // tagged as user code and passes false as the last flag.
                     foreach (BetterListViewItem Item in this.Items)
-                        if (Item.lo_checkState == CheckState.Indeterminate)
+                        if (Item.checkState == CheckState.Indeterminate)
                             Item.SetCheckStateInternal(CheckState.Unchecked, BetterListViewCheckStateChangeMode.UserCode, false);
                     }
 
@@ -758,7 +758,7 @@ namespace ComponentOwl.BetterListView
                 m_HScrollBarDisplayMode = value;
 
                 /// Invalidate all elements if we are using horizontal scrolling
-                if (View == BetterListViewView.Details && uc_useHScroll)
+                if (View == BetterListViewView.Details && useHScroll)
                     {
                     foreach (BetterListViewItem Item in this)
                         ((IBetterListViewStateElement)Item).ChangeState(ElementState.Invalidated);
@@ -815,10 +815,9 @@ namespace ComponentOwl.BetterListView
 
         internal int ItemSpacing
             {
-            // The getter and setter use m_ItemMinWidth as the backing field.
             get
                 {
-                return m_ItemMinWidth;
+                return m_ItemSpacing;
                 }
             set
                 {
@@ -826,11 +825,11 @@ namespace ComponentOwl.BetterListView
                 Assertions.Require(value == -1 || value >= 0, EncodedStrings.Decode(48722));
 
                 /// Do nothing if values are not different
-                if (m_ItemMinWidth == value)
+                if (m_ItemSpacing == value)
                     return;
 
                 /// Set new value
-                m_ItemMinWidth = value;
+                m_ItemSpacing = value;
 
                 /// Invalidate
                 if (View == BetterListViewView.Details)
@@ -967,7 +966,7 @@ namespace ComponentOwl.BetterListView
 
                 /// Reselect content and refresh
                 SelectionSnapshot tempSelection = this.CurrentSelectionSnapshot;
-                lf_skipSelectionMaintainance = false;
+                skipSelectionMaintenance = false;
                 CheckSelectedIndexChanged(tempSelection, BetterListViewSelectionChangeMode.UserCode);
 
                 /// Refresh display
@@ -1003,7 +1002,7 @@ namespace ComponentOwl.BetterListView
                 m_VScrollBarDisplayMode = value;
 
                 /// Invalidate all elements if we are using horizontal scrolling
-                if (View == BetterListViewView.Details && this.uc_useHScroll)
+                if (View == BetterListViewView.Details && this.useHScroll)
                     {
                     foreach (BetterListViewItem Item in this)
                         ((IBetterListViewStateElement)Item).ChangeState(ElementState.Invalidated);
@@ -1526,8 +1525,8 @@ namespace ComponentOwl.BetterListView
         [Description("Item activation mode")]
         public ItemActivation Activation
             {
-            get { return m_Actication; }
-            set { m_Actication = value; }
+            get { return m_Activation; }
+            set { m_Activation = value; }
             }
             
         #endregion

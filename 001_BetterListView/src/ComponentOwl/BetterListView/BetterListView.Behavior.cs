@@ -300,7 +300,7 @@ namespace ComponentOwl.BetterListView
 			{
 				ImageList imageList = null;
 				
-				foreach (ImageList item in imageListLarge.Values)
+				foreach (ImageList item in imageLists.Values)
 				{
 					if (imageList == null)
 						imageList = item;

@@ -135,20 +135,20 @@ namespace ComponentOwl.BetterListView
 		private BetterListViewScrollBarDisplayMode m_VScrollBarDisplayMode = BetterListViewScrollBarDisplayMode.ShowIfNeeded;
 		private int m_HScrollBarHeight = SystemInformation.HorizontalScrollBarHeight;
 		private int m_VScrollBarWidth = SystemInformation.VerticalScrollBarWidth;
-		private int m_ItemMinWidth = -1;
+		private int m_ItemSpacing = -1;
 		private BetterListViewSortedColumnsRowsHighlight m_SortedColumnsRowsHighlight = BetterListViewSortedColumnsRowsHighlight.ShowMultiColumnOnly;
 		private BetterListViewView m_View = BetterListViewView.Details;
 		private readonly Dictionary<BetterListViewViewInternal, BetterListViewLayoutItems> m_ItemManager = new Dictionary<BetterListViewViewInternal, BetterListViewLayoutItems>();
-		private ItemActivation m_Actication = ItemActivation.Standard;
+		private ItemActivation m_Activation = ItemActivation.Standard;
 		private bool m_AllowAutoScroll = true;
 		private bool m_AllowAutoToolTips = true;
 		private bool m_AllowDrag;
 		private bool allowDrop;
 		private DragDropEffects m_AllowedDragEffects = DragDropEffects.Move | DragDropEffects.Scroll;
 		/// <summary>Horizontal scrolling of the Details view: the content is as wide as its columns or texts.</summary>
-		private bool uc_useHScroll = true;
+		private bool useHScroll = true;
 		/// <summary>When set, CheckSelectedIndexChanged keeps selected items that left the list.</summary>
-		private bool lf_skipSelectionMaintainance;
+		private bool skipSelectionMaintenance;
 
 		private int autoExpandDelay = 1000;
 		private bool circularSelection;
@@ -161,7 +161,7 @@ namespace ComponentOwl.BetterListView
 		private bool groupItemCheck = true;
 		private BetterListViewHeaderStyle headerStyle = BetterListViewHeaderStyle.Clickable;
 		private BetterListViewHideSelectionMode hideSelectionMode = BetterListViewHideSelectionMode.Hide;
-		private readonly Dictionary<BetterListViewView, ImageList> imageListLarge = new Dictionary<BetterListViewView, ImageList>();
+		private readonly Dictionary<BetterListViewView, ImageList> imageLists = new Dictionary<BetterListViewView, ImageList>();
 		private ImageList headerImageList;
 		private ImageList groupImageList;
 		private BetterListViewDragDropDisplay itemDropDisplayExternal = BetterListViewDragDropDisplay.Highlight;
@@ -261,7 +261,7 @@ namespace ComponentOwl.BetterListView
 		[Browsable(false)]
 		public ReadOnlyCollection<BetterListViewItem> CheckedItems
 		{
-			get { return itemsInDisplayOrder.FindAll(item => item.lo_checkState == CheckState.Checked).AsReadOnly(); }
+			get { return itemsInDisplayOrder.FindAll(item => item.checkState == CheckState.Checked).AsReadOnly(); }
 		}
 
 		/// <summary>The focused item, or null when none (or a group header) has focus.</summary>
@@ -324,7 +324,7 @@ namespace ComponentOwl.BetterListView
 		/// <summary>Sets the image list of a view.</summary>
 		internal void SetImageListItems(BetterListViewView view, ImageList imageList)
 		{
-			imageListLarge[view] = imageList;
+			imageLists[view] = imageList;
 			InvalidateAll(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 			RefreshView();
 		}
@@ -335,7 +335,7 @@ namespace ComponentOwl.BetterListView
 			get
 			{
 				ImageList imageList;
-				return imageListLarge.TryGetValue(View, out imageList) ? imageList : null;
+				return imageLists.TryGetValue(View, out imageList) ? imageList : null;
 			}
 		}
 
@@ -389,8 +389,8 @@ namespace ComponentOwl.BetterListView
 				if (kind == ElementPropertyKind.Added)
 				{
 					itemsInDisplayOrder.Insert(DisplayInsertIndex(item), item);
-					if (m_CheckBoxes == BetterListViewCheckBoxes.TwoState && item.lo_checkState == CheckState.Indeterminate)
-						item.lo_checkState = CheckState.Unchecked;
+					if (m_CheckBoxes == BetterListViewCheckBoxes.TwoState && item.checkState == CheckState.Indeterminate)
+						item.checkState = CheckState.Unchecked;
 				}
 				else if (kind == ElementPropertyKind.Removed)
 				{
@@ -483,7 +483,7 @@ namespace ComponentOwl.BetterListView
 		/// <summary>Compares the selection and focus with the snapshot and raises ItemSelectionChanged, SelectedItemsChanged, SelectedIndexChanged and FocusedItemChanged for what changed.</summary>
 		internal void CheckSelectedIndexChanged(SelectionSnapshot before, BetterListViewSelectionChangeMode mode)
 		{
-			if (!lf_skipSelectionMaintainance)
+			if (!skipSelectionMaintenance)
 				selectedItems.RemoveAll(item => !ReferenceEquals(item.ListView, this));
 			List<BetterListViewItem> after = SortedSelection();
 			bool changed = false;
@@ -529,7 +529,7 @@ namespace ComponentOwl.BetterListView
 		/// <summary>Changes an item's check state; with raiseEvents ItemCheck (whose handler may change the new value) comes first, then ItemChecked and CheckedItemsChanged.</summary>
 		internal void ChangeCheckState(BetterListViewItem item, CheckState newState, BetterListViewCheckStateChangeMode mode, bool raiseEvents)
 		{
-			CheckState oldState = item.lo_checkState;
+			CheckState oldState = item.checkState;
 			if (raiseEvents)
 			{
 				BetterListViewItemCheckEventArgs eventArgs = new BetterListViewItemCheckEventArgs(item, oldState, newState, mode);
@@ -538,7 +538,7 @@ namespace ComponentOwl.BetterListView
 			}
 			if (newState == oldState)
 				return;
-			item.lo_checkState = newState;
+			item.checkState = newState;
 			Invalidate(BetterListViewInvalidationLevel.None, BetterListViewInvalidationFlags.Draw);
 			RefreshView();
 			if (raiseEvents)
@@ -654,7 +654,7 @@ namespace ComponentOwl.BetterListView
 
 			int viewWidth = Math.Max(1, ClientSize.Width - (vScrollBar.Visible ? vScrollBar.Width : 0));
 			int rowWidth = view == BetterListViewViewInternal.DetailsColumns ? x : viewWidth;
-			if (view == BetterListViewViewInternal.Details && uc_useHScroll)
+			if (view == BetterListViewViewInternal.Details && useHScroll)
 			{
 				foreach (BetterListViewItem item in itemsInDisplayOrder)
 					rowWidth = Math.Max(rowWidth, GetTextOffset(item) + TextRenderer.MeasureText(item.Text, FontItems).Width + 2 * ElementPadding);
@@ -1210,7 +1210,7 @@ namespace ComponentOwl.BetterListView
 			BetterListViewItem item = eventArgs.Item;
 			bool selected = selectedItems.Contains(item) && SelectionShown && (Focused || ContainsFocus);
 			if (m_CheckBoxes != BetterListViewCheckBoxes.Hide)
-				Painter.PaintCheckBox(graphics, ToClient(GetCheckBoxBounds(item)), item.lo_checkState, Enabled && !readOnly);
+				Painter.PaintCheckBox(graphics, ToClient(GetCheckBoxBounds(item)), item.checkState, Enabled && !readOnly);
 			ImageList imageList = CurrentImageList;
 			if (imageList != null && item.ImageIndex >= 0 && item.ImageIndex < imageList.Images.Count)
 			{

@@ -120,7 +120,7 @@ namespace ComponentOwl.BetterListView
 			{
 				if (pressedSelected)
 					SetSelectedItems(new[] { item }, BetterListViewSelectionChangeMode.Mouse);
-				if (m_Actication == ItemActivation.OneClick || (m_Actication == ItemActivation.TwoClick && pressedSelected))
+				if (m_Activation == ItemActivation.OneClick || (m_Activation == ItemActivation.TwoClick && pressedSelected))
 					OnItemActivate(new BetterListViewItemActivateEventArgs(item));
 			}
 			if (e.Button == MouseButtons.Right && contextMenuStrip != null)
@@ -133,7 +133,7 @@ namespace ComponentOwl.BetterListView
 		partial void SelectionMouseDoubleClick(MouseEventArgs e, ref bool handled)
 		{
 			BetterListViewHitTestInfo info = HitTest(e.Location);
-			if (e.Button == MouseButtons.Left && m_Actication == ItemActivation.Standard && (info.Part == BetterListViewHitPart.Item || info.Part == BetterListViewHitPart.SubItem))
+			if (e.Button == MouseButtons.Left && m_Activation == ItemActivation.Standard && (info.Part == BetterListViewHitPart.Item || info.Part == BetterListViewHitPart.SubItem))
 			{
 				OnItemActivate(new BetterListViewItemActivateEventArgs(info.Item));
 				handled = true;
@@ -287,8 +287,8 @@ namespace ComponentOwl.BetterListView
 		/// <summary>Moves the item to its next check state (Unchecked, Checked, then Indeterminate with ThreeState); with GroupItemCheck the selected items get the same state.</summary>
 		private void ToggleCheck(BetterListViewItem item, BetterListViewCheckStateChangeMode mode)
 		{
-			CheckState state = item.lo_checkState == CheckState.Unchecked ? CheckState.Checked
-				: (item.lo_checkState == CheckState.Checked && m_CheckBoxes == BetterListViewCheckBoxes.ThreeState ? CheckState.Indeterminate : CheckState.Unchecked);
+			CheckState state = item.checkState == CheckState.Unchecked ? CheckState.Checked
+				: (item.checkState == CheckState.Checked && m_CheckBoxes == BetterListViewCheckBoxes.ThreeState ? CheckState.Indeterminate : CheckState.Unchecked);
 			foreach (BetterListViewItem target in groupItemCheck && item.Selected ? SortedSelection() : new List<BetterListViewItem> { item })
 				ChangeCheckState(target, state, mode, true);
 		}

@@ -65,7 +65,7 @@ namespace ComponentOwl.BetterListView
 	[ToolboxItem(false)]
 	public class BetterListViewItem : BetterListViewElementBase
 	{
-		internal CheckState lo_checkState;
+		internal CheckState checkState;
 		private BetterListViewGroup group;
 		private int imageIndex = -1;
 		private bool allowSubItemFocus = true;
@@ -129,7 +129,7 @@ namespace ComponentOwl.BetterListView
 		[DefaultValue(CheckState.Unchecked)]
 		public CheckState CheckState
 		{
-			get { return lo_checkState; }
+			get { return checkState; }
 			set { SetCheckStateInternal(value, BetterListViewCheckStateChangeMode.UserCode, true); }
 		}
 
@@ -137,7 +137,7 @@ namespace ComponentOwl.BetterListView
 		[DefaultValue(false)]
 		public bool Checked
 		{
-			get { return lo_checkState == CheckState.Checked; }
+			get { return checkState == CheckState.Checked; }
 			set { CheckState = value ? CheckState.Checked : CheckState.Unchecked; }
 		}
 
@@ -166,7 +166,7 @@ namespace ComponentOwl.BetterListView
 		/// <summary>Sets the check state; with raiseEvents the control raises ItemCheck, ItemChecked and CheckedItemsChanged.</summary>
 		internal void SetCheckStateInternal(CheckState newState, BetterListViewCheckStateChangeMode mode, bool raiseEvents)
 		{
-			if (lo_checkState == newState)
+			if (checkState == newState)
 				return;
 			if (ListView != null)
 			{
@@ -174,7 +174,7 @@ namespace ComponentOwl.BetterListView
 			}
 			else
 			{
-				lo_checkState = newState;
+				checkState = newState;
 			}
 		}
 
