@@ -1176,11 +1176,10 @@ namespace ComponentOwl.BetterListView
             {
             // The item font backing field is private in BetterListViewBase and is reached by
             // reflection. Setting it to null restores the base's fallback font.
-            Type objType = typeof(BetterListViewBase);
             // The field is looked up by the name "fontItems". If that field is renamed, GetField
             // returns null and the next line throws.
-            FieldInfo fieldPrt = objType.GetField("fontItems", BindingFlags.NonPublic | BindingFlags.Instance);
-            fieldPrt.SetValue(this, null);
+            FieldInfo field = typeof(BetterListViewBase).GetField("fontItems", BindingFlags.NonPublic | BindingFlags.Instance);
+            field.SetValue(this, null);
             }
             
         #endregion
@@ -1405,9 +1404,8 @@ namespace ComponentOwl.BetterListView
             {
                 // Reads the same private base field as ResetFontItems. A null field means no item
                 // font was set, so nothing is saved.
-                Type objType = typeof(BetterListViewBase);
-                FieldInfo fieldPrt = objType.GetField("fontItems", BindingFlags.NonPublic | BindingFlags.Instance);
-                return !(fieldPrt.GetValue(this) == null);
+                FieldInfo field = typeof(BetterListViewBase).GetField("fontItems", BindingFlags.NonPublic | BindingFlags.Instance);
+                return !(field.GetValue(this) == null);
             }
             
         #endregion

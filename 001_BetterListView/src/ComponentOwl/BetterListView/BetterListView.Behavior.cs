@@ -217,16 +217,15 @@ namespace ComponentOwl.BetterListView
 			set
 			{
 				BetterListViewHeaderStyle oldValue = headerStyle;
-				BetterListViewHeaderStyle newValue = value;
 				
 				// Skipping an unchanged value avoids a layout pass and a repaint.
-				if (oldValue == newValue) return;
+				if (oldValue == value) return;
 				
-				headerStyle = newValue;
+				headerStyle = value;
 				
 				// Showing or hiding the header row changes the layout, so a full Setup pass is
 				// needed. Switching between two visible styles only re-measures elements.
-				if (oldValue == BetterListViewHeaderStyle.None || newValue == BetterListViewHeaderStyle.None)
+				if (oldValue == BetterListViewHeaderStyle.None || value == BetterListViewHeaderStyle.None)
 					InvalidateAll(BetterListViewInvalidationLevel.Setup, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);
 				else
 					InvalidateAll(BetterListViewInvalidationLevel.MeasureElements, BetterListViewInvalidationFlags.Position | BetterListViewInvalidationFlags.Draw);

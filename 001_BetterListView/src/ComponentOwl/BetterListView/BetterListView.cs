@@ -110,7 +110,7 @@ namespace ComponentOwl.BetterListView
 			// below follow the same pattern.
 			if (this.columnClickHandler != null)
 			{
-				this.columnClickHandler((object)this, eventArgs);
+				this.columnClickHandler(this, eventArgs);
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace ComponentOwl.BetterListView
 		{
 			if (this.columnClickedHandler != null)
 			{
-				this.columnClickedHandler((object)this, eventArgs);
+				this.columnClickedHandler(this, eventArgs);
 			}
 		}
 
@@ -126,7 +126,7 @@ namespace ComponentOwl.BetterListView
 		{
 			if (this.columnReorderHandler != null)
 			{
-				this.columnReorderHandler((object)this, eventArgs);
+				this.columnReorderHandler(this, eventArgs);
 			}
 		}
 
@@ -134,7 +134,7 @@ namespace ComponentOwl.BetterListView
 		{
 			if (this.columnReorderedHandler != null)
 			{
-				this.columnReorderedHandler((object)this, eventArgs);
+				this.columnReorderedHandler(this, eventArgs);
 			}
 		}
 
@@ -142,7 +142,7 @@ namespace ComponentOwl.BetterListView
 		{
 			if (this.groupCollapseHandler != null)
 			{
-				this.groupCollapseHandler((object)this, eventArgs);
+				this.groupCollapseHandler(this, eventArgs);
 			}
 			// Accessibility clients are told the state changed even when no handler is attached,
 			// so screen readers see the collapse regardless of subscribers.
@@ -153,7 +153,7 @@ namespace ComponentOwl.BetterListView
 		{
 			if (this.groupExpandHandler != null)
 			{
-				this.groupExpandHandler((object)this, eventArgs);
+				this.groupExpandHandler(this, eventArgs);
 			}
 			// Same notification as for collapse, sent unconditionally after any expand handlers.
 			AccessibilityNotifyClients(AccessibleEvents.StateChange, 0);
@@ -163,7 +163,7 @@ namespace ComponentOwl.BetterListView
 		{
 			if (this.hitTestChangedHandler != null)
 			{
-				this.hitTestChangedHandler((object)this, eventArgs);
+				this.hitTestChangedHandler(this, eventArgs);
 			}
 		}
 
@@ -171,7 +171,7 @@ namespace ComponentOwl.BetterListView
 		{
 			if (this.itemActivateHandler != null)
 			{
-				this.itemActivateHandler((object)this, eventArgs);
+				this.itemActivateHandler(this, eventArgs);
 			}
 		}
 
@@ -179,7 +179,7 @@ namespace ComponentOwl.BetterListView
 		{
 			if (this.itemCheckHandler != null)
 			{
-				this.itemCheckHandler((object)this, eventArgs);
+				this.itemCheckHandler(this, eventArgs);
 			}
 		}
 
@@ -187,7 +187,7 @@ namespace ComponentOwl.BetterListView
 		{
 			if (this.itemCheckedHandler != null)
 			{
-				this.itemCheckedHandler((object)this, eventArgs);
+				this.itemCheckedHandler(this, eventArgs);
 			}
 		}
 
@@ -195,7 +195,7 @@ namespace ComponentOwl.BetterListView
 		{
 			if (this.itemSearchHandler != null)
 			{
-				this.itemSearchHandler((object)this, eventArgs);
+				this.itemSearchHandler(this, eventArgs);
 			}
 		}
 
@@ -226,7 +226,7 @@ namespace ComponentOwl.BetterListView
 			{
 				if (this.requestEmbeddedControlHandler != null)
 				{
-					return this.requestEmbeddedControlHandler((object)this, eventArgs);
+					return this.requestEmbeddedControlHandler(this, eventArgs);
 				}
 				return null;
 			}
@@ -533,7 +533,7 @@ namespace ComponentOwl.BetterListView
 			Painter.PaintBackground(eventArgs, BackgroundImage, BackgroundImageAlignment, BackgroundImageLayout, BackgroundImageOpacity, BackColor, ColorSortedColumn, Enabled);
 			if (this.drawBackgroundHandler != null)
 			{
-				this.drawBackgroundHandler((object)this, eventArgs);
+				this.drawBackgroundHandler(this, eventArgs);
 			}
 		}
 
@@ -553,7 +553,7 @@ namespace ComponentOwl.BetterListView
 			// standard header.
 			if (this.drawColumnHeaderHandler != null)
 			{
-				this.drawColumnHeaderHandler((object)this, eventArgs);
+				this.drawColumnHeaderHandler(this, eventArgs);
 			}
 		}
 
