@@ -552,8 +552,8 @@ namespace ComponentOwl.BetterListView {
         /// rather than the order of the items; an empty input gives an empty set.
         /// </summary>
         private IEnumerable<BetterListViewGroup> GetDistinctGroups(IEnumerable<BetterListViewItem> items) {
-            ComponentOwl.BetterListView.Collections.SortedSet<BetterListViewGroup> result =
-                new ComponentOwl.BetterListView.Collections.SortedSet<BetterListViewGroup>(ComparerProvider<BetterListViewGroup>.ByIndex);
+            SortedSet<BetterListViewGroup> result =
+                new SortedSet<BetterListViewGroup>(ComparerProvider<BetterListViewGroup>.ByIndex);
             foreach (BetterListViewItem item in items) {
                 // Ungrouped items are counted under the default group, matching FindGroupForItem.
                 BetterListViewGroup group = FindGroupForItem(item, false);

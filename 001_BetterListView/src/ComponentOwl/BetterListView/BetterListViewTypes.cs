@@ -329,14 +329,3 @@ namespace ComponentOwl.BetterListView
 		}
 	}
 }
-
-namespace ComponentOwl.BetterListView.Collections
-{
-	/// <summary>A set kept in the order of a comparer.</summary>
-	internal class SortedSet<T> : System.Collections.Generic.SortedSet<T>
-	{
-		internal SortedSet(IComparer<T> comparer) : base(comparer)
-		{
-		}
-	}
-}
