@@ -25,11 +25,11 @@ namespace Tests.BetterListViewTests
 				listView.BeforeItemSort += (sender, e) => events.Add("Before");
 				listView.AfterItemSort += (sender, e) => events.Add("After");
 				listView.ColumnClicked += (sender, e) => events.Add("Clicked");
-				listView.Click(Header(listView, 0));
+				listView.ClickAt(Header(listView, 0));
 				Assert.Equal(new[] { "Click Name", "Before", "After", "Clicked" }, events);
 				Assert.Equal(BetterListViewSortOrder.Ascending, listView.Columns[0].SortOrder);
 				Assert.Equal(new[] { "aria.mp3", "autumn.png", "beach.jpg", "berlin.jpg", "bolero.mp3", "carmen.mp3" }, listView.Items.Select(item => item.Text));
-				listView.Click(Header(listView, 0));
+				listView.ClickAt(Header(listView, 0));
 				Assert.Equal(BetterListViewSortOrder.Descending, listView.Columns[0].SortOrder);
 				Assert.Equal("carmen.mp3", listView.Items[0].Text);
 			}
@@ -41,7 +41,7 @@ namespace Tests.BetterListViewTests
 			using (TestListView listView = new TestListView())
 			{
 				listView.SortVirtual = true;
-				listView.Click(Header(listView, 2));
+				listView.ClickAt(Header(listView, 2));
 				Assert.Equal("autumn.png", listView.First().Text);
 				Assert.Equal("beach.jpg", listView.Items[0].Text);
 				listView.SortVirtual = false;
@@ -58,11 +58,11 @@ namespace Tests.BetterListViewTests
 				listView.ColumnWidthChanging += (sender, e) => events.Add("Changing " + e.NewWidth);
 				listView.ColumnWidthChanged += (sender, e) => events.Add("Changed " + e.NewWidth);
 				Point border = Header(listView, 0, true);
-				listView.MouseMove(border, MouseButtons.None);
+				listView.MouseMoveAt(border, MouseButtons.None);
 				Assert.Equal(Cursors.VSplit, listView.Cursor);
-				listView.MouseDown(border);
-				listView.MouseMove(new Point(border.X + 50, border.Y));
-				listView.MouseUp(new Point(border.X + 50, border.Y));
+				listView.MouseDownAt(border);
+				listView.MouseMoveAt(new Point(border.X + 50, border.Y));
+				listView.MouseUpAt(new Point(border.X + 50, border.Y));
 				Assert.Equal(200, listView.Columns[0].Width);
 				Assert.Equal(new[] { "Changing 200", "Changed 200" }, events);
 			}
@@ -77,9 +77,9 @@ namespace Tests.BetterListViewTests
 				listView.ColumnWidthChanging += (sender, e) => e.Cancel = true;
 				listView.ColumnWidthChanged += (sender, e) => changed = true;
 				Point border = Header(listView, 1, true);
-				listView.MouseDown(border);
-				listView.MouseMove(new Point(border.X - 40, border.Y));
-				listView.MouseUp(new Point(border.X - 40, border.Y));
+				listView.MouseDownAt(border);
+				listView.MouseMoveAt(new Point(border.X - 40, border.Y));
+				listView.MouseUpAt(new Point(border.X - 40, border.Y));
 				Assert.Equal(100, listView.Columns[1].Width);
 				Assert.False(changed);
 			}
@@ -90,11 +90,11 @@ namespace Tests.BetterListViewTests
 		{
 			using (TestListView listView = new TestListView())
 			{
-				listView.Click(Header(listView, 0, true), clicks: 2);
+				listView.ClickAt(Header(listView, 0, true), clicks: 2);
 				int widest = listView.Columns[0].Width;
 				Assert.InRange(widest, 50, 149);
 				listView.MaximumAutoSizeWidth = 40;
-				listView.Click(Header(listView, 0, true), clicks: 2);
+				listView.ClickAt(Header(listView, 0, true), clicks: 2);
 				Assert.Equal(40, listView.Columns[0].Width);
 			}
 		}
@@ -108,10 +108,10 @@ namespace Tests.BetterListViewTests
 				List<string> events = new List<string>();
 				listView.ColumnReorder += (sender, e) => events.Add("Reorder " + e.NewDisplayIndex);
 				listView.ColumnReordered += (sender, e) => events.Add("Reordered " + e.OldDisplayIndex + " " + e.NewDisplayIndex);
-				listView.MouseDown(Header(listView, 2));
-				listView.MouseMove(new Point(10, 5));
+				listView.MouseDownAt(Header(listView, 2));
+				listView.MouseMoveAt(new Point(10, 5));
 				Assert.Equal(Cursors.SizeAll, listView.Cursor);
-				listView.MouseUp(new Point(10, 5));
+				listView.MouseUpAt(new Point(10, 5));
 				Assert.Equal(new[] { "Size", "Name", "Kind" }, listView.HeaderElements.Select(column => column.Text));
 				Assert.Equal("Size", listView.Columns[2].Text);
 				Assert.Equal(new[] { "Reorder 0", "Reordered 2 0" }, events);
@@ -128,9 +128,9 @@ namespace Tests.BetterListViewTests
 				bool reordered = false;
 				listView.ColumnReorder += (sender, e) => e.Cancel = true;
 				listView.ColumnReordered += (sender, e) => reordered = true;
-				listView.MouseDown(Header(listView, 0));
-				listView.MouseMove(new Point(390, 5));
-				listView.MouseUp(new Point(390, 5));
+				listView.MouseDownAt(Header(listView, 0));
+				listView.MouseMoveAt(new Point(390, 5));
+				listView.MouseUpAt(new Point(390, 5));
 				Assert.Equal(new[] { "Name", "Kind", "Size" }, listView.HeaderElements.Select(column => column.Text));
 				Assert.False(reordered);
 			}

@@ -121,9 +121,9 @@ namespace Tests.BetterListViewTests
 				listView.ItemDrag += (sender, e) => dragged = true;
 				Point point = listView.CellCenter(listView.Items[2]);
 
-				listView.MouseDown(point);
-				listView.MouseMove(point + new Size(0, 20));
-				listView.MouseUp(point + new Size(0, 20));
+				listView.MouseDownAt(point);
+				listView.MouseMoveAt(point + new Size(0, 20));
+				listView.MouseUpAt(point + new Size(0, 20));
 
 				Assert.Equal(new[] { listView.Items[2] }, asked);
 				Assert.False(dragged);
@@ -143,8 +143,8 @@ namespace Tests.BetterListViewTests
 				listView.DragDropException += (sender, e) => caught = e.Exception;
 				Point point = listView.CellCenter(listView.Items[2]);
 
-				listView.MouseDown(point);
-				listView.MouseMove(point + new Size(20, 0));
+				listView.MouseDownAt(point);
+				listView.MouseMoveAt(point + new Size(20, 0));
 
 				Assert.Same(thrown, caught);
 			}

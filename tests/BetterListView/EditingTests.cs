@@ -80,10 +80,10 @@ namespace Tests.BetterListViewTests
 				BetterListViewItem item = listView.Items[0];
 				item.Selected = true;
 				listView.FocusedItem = item;
-				listView.Click(listView.CellCenter(item, 1));
+				listView.ClickAt(listView.CellCenter(item, 1));
 				Assert.False(listView.IsEditRunning(false));
 				listView.LabelEditModeSubItems = BetterListViewLabelEditMode.Text;
-				listView.Click(listView.CellCenter(item, 1));
+				listView.ClickAt(listView.CellCenter(item, 1));
 				Assert.True(listView.IsEditRunning(false));
 				Assert.Contains(listView.Controls.Cast<Control>(), control => control.Text == "Picture");
 				listView.LabelEdit = false;

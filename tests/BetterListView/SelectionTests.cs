@@ -30,12 +30,12 @@ namespace Tests.BetterListViewTests
 				listView.ItemSelectionChanged += (sender, e) => item++;
 				listView.SelectedIndexChanged += (sender, e) => index++;
 				listView.FocusedItemChanged += (sender, e) => focus++;
-				listView.Click(listView.CellCenter(listView.Items[0]));
+				listView.ClickAt(listView.CellCenter(listView.Items[0]));
 				Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { items, item, index, focus });
 				listView.Press(Keys.Down);
 				Assert.Equal(new[] { "bolero.mp3" }, Selected(listView));
 				Assert.Equal(new[] { 2, 3, 2, 2 }, new[] { items, item, index, focus });
-				listView.Click(listView.CellCenter(listView.Items[3]), Keys.Control);
+				listView.ClickAt(listView.CellCenter(listView.Items[3]), Keys.Control);
 				Assert.Equal(new[] { "bolero.mp3", "carmen.mp3" }, Selected(listView));
 				listView.HideSelection = false;
 				Assert.Equal(BetterListViewHideSelectionMode.FadedUsingDrawModes, listView.HideSelectionMode);
@@ -50,10 +50,10 @@ namespace Tests.BetterListViewTests
 				int before = 0, drawn = 0;
 				listView.BeforeDragSelection += (sender, e) => before++;
 				listView.DrawDragSelection += (sender, e) => drawn++;
-				listView.MouseDown(new Point(380, listView.CellCenter(listView.Items[1]).Y));
-				listView.MouseMove(listView.CellCenter(listView.Items[3]));
+				listView.MouseDownAt(new Point(380, listView.CellCenter(listView.Items[1]).Y));
+				listView.MouseMoveAt(listView.CellCenter(listView.Items[3]));
 				listView.Refresh();
-				listView.MouseUp(listView.CellCenter(listView.Items[3]));
+				listView.MouseUpAt(listView.CellCenter(listView.Items[3]));
 				Assert.Equal(new[] { "bolero.mp3", "autumn.png", "carmen.mp3" }, Selected(listView));
 				Assert.Equal(1, before);
 				Assert.True(drawn > 0);
@@ -65,14 +65,14 @@ namespace Tests.BetterListViewTests
 		{
 			using (TestListView listView = new TestListView())
 			{
-				listView.Click(listView.CellCenter(listView.Items[1]));
-				listView.Click(listView.CellCenter(listView.Items[4]), Keys.Shift);
+				listView.ClickAt(listView.CellCenter(listView.Items[1]));
+				listView.ClickAt(listView.CellCenter(listView.Items[4]), Keys.Shift);
 				Assert.Equal(4, listView.SelectedItems.Count);
 				listView.Press(Keys.Shift | Keys.Up);
 				Assert.Equal(new[] { "bolero.mp3", "autumn.png", "carmen.mp3" }, Selected(listView));
-				listView.MouseDown(listView.CellCenter(listView.Items[2]));
+				listView.MouseDownAt(listView.CellCenter(listView.Items[2]));
 				Assert.Equal(3, listView.SelectedItems.Count);
-				listView.MouseUp(listView.CellCenter(listView.Items[2]));
+				listView.MouseUpAt(listView.CellCenter(listView.Items[2]));
 				Assert.Equal(new[] { "autumn.png" }, Selected(listView));
 			}
 		}
@@ -82,7 +82,7 @@ namespace Tests.BetterListViewTests
 		{
 			using (TestListView listView = new TestListView())
 			{
-				listView.Click(listView.CellCenter(listView.Items[5]));
+				listView.ClickAt(listView.CellCenter(listView.Items[5]));
 				listView.Press(Keys.Down);
 				Assert.Same(listView.Items[5], listView.FocusedItem);
 				listView.CircularSelection = true;
@@ -99,9 +99,9 @@ namespace Tests.BetterListViewTests
 				listView.SelectedItemsInternal = listView.Items.Take(3).ToList();
 				listView.MultiSelect = false;
 				Assert.Equal(new[] { listView.Items[0] }, listView.SelectedItems);
-				listView.Click(listView.CellCenter(listView.Items[1]));
-				listView.Click(listView.CellCenter(listView.Items[3]), Keys.Shift);
-				listView.Click(listView.CellCenter(listView.Items[4]), Keys.Control);
+				listView.ClickAt(listView.CellCenter(listView.Items[1]));
+				listView.ClickAt(listView.CellCenter(listView.Items[3]), Keys.Shift);
+				listView.ClickAt(listView.CellCenter(listView.Items[4]), Keys.Control);
 				Assert.Equal(new[] { "berlin.jpg" }, Selected(listView));
 			}
 		}
@@ -119,7 +119,7 @@ namespace Tests.BetterListViewTests
 				listView.ItemChecked += (sender, e) => checkedCount++;
 				listView.CheckedItemsChanged += (sender, e) => changed++;
 				BetterListViewItem item = listView.Items[2];
-				listView.Click(listView.ToClient(listView.GetCheckBoxBounds(item)).Location + new Size(6, 6));
+				listView.ClickAt(listView.ToClient(listView.GetCheckBoxBounds(item)).Location + new Size(6, 6));
 				Assert.True(item.Checked);
 				Assert.Equal(new[] { 1, 1, 1 }, new[] { check, checkedCount, changed });
 			}
@@ -131,7 +131,7 @@ namespace Tests.BetterListViewTests
 			using (TestListView listView = new TestListView())
 			{
 				listView.CheckBoxes = BetterListViewCheckBoxes.TwoState;
-				listView.Click(listView.CellCenter(listView.Items[0]));
+				listView.ClickAt(listView.CellCenter(listView.Items[0]));
 				listView.Press(Keys.Shift | Keys.Down);
 				listView.Press(Keys.Space);
 				Assert.Equal(2, listView.CheckedItems.Count);
@@ -166,10 +166,10 @@ namespace Tests.BetterListViewTests
 				listView.GroupCollapse += (sender, e) => collapse++;
 				listView.GroupExpand += (sender, e) => expand++;
 				Rectangle button = listView.ToClient(listView.GetExpandButtonBounds(music));
-				listView.Click(button.Location + new Size(5, 5));
+				listView.ClickAt(button.Location + new Size(5, 5));
 				Assert.False(music.IsExpanded);
 				Assert.DoesNotContain(listView.Items[1], listView.visibleItems);
-				listView.Click(button.Location + new Size(40, 5));
+				listView.ClickAt(button.Location + new Size(40, 5));
 				listView.Press(Keys.Right);
 				Assert.True(music.IsExpanded);
 				Assert.Equal(new[] { 1, 1 }, new[] { collapse, expand });
@@ -186,14 +186,14 @@ namespace Tests.BetterListViewTests
 				listView.ItemActivate += (sender, e) => activate++;
 				listView.HitTestChanged += (sender, e) => hitTest++;
 				listView.ItemMouseHover += (sender, e) => hovered = e.Item;
-				listView.Click(listView.CellCenter(listView.Items[2]), clicks: 2);
+				listView.ClickAt(listView.CellCenter(listView.Items[2]), clicks: 2);
 				listView.Press(Keys.Enter);
 				Assert.Equal(2, activate);
 				listView.ShowToolTips = true;
 				listView.ToolTipOptions = BetterListViewToolTipOptions.Always;
-				listView.MouseMove(listView.CellCenter(listView.Items[4]), MouseButtons.None);
-				listView.MouseMove(listView.CellCenter(listView.Items[3]), MouseButtons.None);
-				listView.MouseMove(listView.CellCenter(listView.Items[3]) + new Size(5, 0), MouseButtons.None);
+				listView.MouseMoveAt(listView.CellCenter(listView.Items[4]), MouseButtons.None);
+				listView.MouseMoveAt(listView.CellCenter(listView.Items[3]), MouseButtons.None);
+				listView.MouseMoveAt(listView.CellCenter(listView.Items[3]) + new Size(5, 0), MouseButtons.None);
 				Assert.Equal(2, hitTest);
 				listView.toolTip.Popup += (sender, e) => popup++;
 				for (int wait = 0; wait < 100 && hovered == null; wait++)
@@ -215,13 +215,13 @@ namespace Tests.BetterListViewTests
 				int popup = 0;
 				BetterListViewItem hovered = null;
 				listView.ItemMouseHover += (sender, e) => hovered = e.Item;
-				listView.MouseMove(listView.CellCenter(listView.Items[4]), MouseButtons.None);
+				listView.MouseMoveAt(listView.CellCenter(listView.Items[4]), MouseButtons.None);
 				listView.toolTip.Popup += (sender, e) => popup++;
 				foreach (bool allow in new[] { false, true })
 				{
 					listView.AllowAutoToolTips = allow;
-					listView.MouseMove(listView.CellCenter(listView.Items[4]), MouseButtons.None);
-					listView.MouseMove(listView.CellCenter(listView.Items[3]), MouseButtons.None);
+					listView.MouseMoveAt(listView.CellCenter(listView.Items[4]), MouseButtons.None);
+					listView.MouseMoveAt(listView.CellCenter(listView.Items[3]), MouseButtons.None);
 					hovered = null;
 					for (int wait = 0; wait < 100 && hovered == null; wait++)
 					{
@@ -245,7 +245,7 @@ namespace Tests.BetterListViewTests
 				ContextMenuStrip menu = listView.ContextMenuStrip = new ContextMenuStrip();
 				menu.Items.Add("Open");
 				menu.Opening += (sender, e) => opening++;
-				listView.Click(listView.CellCenter(listView.Items[2]), button: MouseButtons.Right);
+				listView.ClickAt(listView.CellCenter(listView.Items[2]), button: MouseButtons.Right);
 				menu.Close();
 				Assert.Equal(1, opening);
 			}
@@ -258,9 +258,9 @@ namespace Tests.BetterListViewTests
 			{
 				listView.ReadOnly = true;
 				listView.CheckBoxes = BetterListViewCheckBoxes.TwoState;
-				listView.Click(listView.CellCenter(listView.Items[1]));
+				listView.ClickAt(listView.CellCenter(listView.Items[1]));
 				listView.Press(Keys.Down);
-				listView.Click(listView.ToClient(listView.GetCheckBoxBounds(listView.Items[1])).Location + new Size(6, 6));
+				listView.ClickAt(listView.ToClient(listView.GetCheckBoxBounds(listView.Items[1])).Location + new Size(6, 6));
 				Assert.Empty(listView.SelectedItems);
 				Assert.Empty(listView.CheckedItems);
 			}

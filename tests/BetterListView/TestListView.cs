@@ -42,7 +42,7 @@ namespace Tests.BetterListViewTests
 			return new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
 		}
 
-		internal void Click(Point point, Keys modifiers = Keys.None, MouseButtons button = MouseButtons.Left, int clicks = 1)
+		internal void ClickAt(Point point, Keys modifiers = Keys.None, MouseButtons button = MouseButtons.Left, int clicks = 1)
 		{
 			MouseEventArgs e = new MouseEventArgs(button, clicks, point.X, point.Y, 0);
 			Modifiers = modifiers;
@@ -66,11 +66,11 @@ namespace Tests.BetterListViewTests
 				OnKeyPress(new KeyPressEventArgs(character));
 		}
 
-		internal void MouseDown(Point point, MouseButtons button = MouseButtons.Left) { OnMouseDown(new MouseEventArgs(button, 1, point.X, point.Y, 0)); }
+		internal void MouseDownAt(Point point, MouseButtons button = MouseButtons.Left) { OnMouseDown(new MouseEventArgs(button, 1, point.X, point.Y, 0)); }
 
-		internal void MouseMove(Point point, MouseButtons button = MouseButtons.Left) { OnMouseMove(new MouseEventArgs(button, 0, point.X, point.Y, 0)); }
+		internal void MouseMoveAt(Point point, MouseButtons button = MouseButtons.Left) { OnMouseMove(new MouseEventArgs(button, 0, point.X, point.Y, 0)); }
 
-		internal void MouseUp(Point point, MouseButtons button = MouseButtons.Left) { OnMouseUp(new MouseEventArgs(button, 1, point.X, point.Y, 0)); }
+		internal void MouseUpAt(Point point, MouseButtons button = MouseButtons.Left) { OnMouseUp(new MouseEventArgs(button, 1, point.X, point.Y, 0)); }
 
 		internal IBetterListViewEmbeddedControl RequestEditor(BetterListViewRequestEmbeddedControlEventArgs e) { return OnRequestEmbeddedControl(e); }
 

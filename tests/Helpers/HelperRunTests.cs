@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.Helpers
 {
     /// <summary>
-    /// H1 and H2: each helper exe runs under mono as a user runs it, from a fresh folder, with a
+    /// Each helper exe runs under mono as a user runs it, from a fresh folder, with a
     /// private HOME and Mono registry, and reports to a loopback listener that stands in for the
     /// Parse backend. One class, so no two runs (and their Warning boxes) overlap.
     /// </summary>

@@ -11,7 +11,7 @@ namespace Tests.Helpers
 {
     public class ServerManagerTests
     {
-        // H3: the extension stand-in that the helpers' builds copy beside them (and so beside these
+        // The extension stand-in that the helpers' builds copy beside them (and so beside these
         // tests) holds one server.
         [Fact]
         public void LoadServersListsTheServersOfTheDllAndTellsItsSigning()
@@ -32,7 +32,6 @@ namespace Tests.Helpers
             Assert.Equal("Signed", new Uninstall::ServerManager.ServerEntry { ServerPath = signed }.GetSecurityStatus());
         }
 
-        // H4
         [Fact]
         public void CollectedDataHoldsOsCultureAndTheAccountNameHash()
         {
