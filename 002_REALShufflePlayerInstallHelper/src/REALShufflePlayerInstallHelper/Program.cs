@@ -30,7 +30,7 @@ namespace REALShufflePlayerInstallHelper
                     }
                 }
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 Environment.ExitCode = 1;
             }
@@ -63,10 +63,9 @@ namespace REALShufflePlayerInstallHelper
                     instClass["Version"] = "Unknown";
                 }
 
-                var task = client.CreateObject(instClass);
-                task.Wait();
+                client.CreateObject(instClass).Wait();
 
-            } catch (Exception e)
+            } catch (Exception)
             {
 
             }

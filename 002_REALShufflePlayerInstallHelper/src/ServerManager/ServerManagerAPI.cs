@@ -78,14 +78,14 @@ namespace ServerManager
                 var exports = container.GetExports<ISharpShellServer>();
 
                 //  For each export, we have a server.
-                var servers = exports.Select(Lazy => Lazy.Value);
+                var servers = exports.Select(lazy => lazy.Value);
                 foreach (ISharpShellServer server in servers)
                 {
                     //  Now we have the server, let's add it to the list.
                     entries.Add(new ServerEntry { ServerName = server.DisplayName, ServerPath = path, ServerType = server.ServerType, ClassId = server.ServerClsid, Server = server });
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Servers added before the failure stay in the list. The box is modal, so a caller
                 // with no one at the screen waits until it is dismissed.
